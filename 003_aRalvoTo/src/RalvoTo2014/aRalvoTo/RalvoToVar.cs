@@ -1,0 +1,6 @@
+using System.Collections.Generic;
+
+internal class NameCountMap
+{
+    internal static Dictionary<string, int> NameCounts;
+}

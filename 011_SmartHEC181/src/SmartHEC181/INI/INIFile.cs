@@ -1,0 +1,43 @@
+using System.Runtime.InteropServices;
+using System.Text;
+
+namespace INITools
+{
+    public class INIFile
+    {
+        public string path;
+
+        [DllImport("kernel32")]
+        static extern long WritePrivateProfileString(string section, string key,
+            string val, string filePath);
+        [DllImport("kernel32")]
+        static extern int GetPrivateProfileString(string section, string key,
+            string def, StringBuilder retVal, int size, string filePath);
+
+        /// <summary>
+        /// INIFile Constructor.
+        /// </summary>
+        public INIFile(string INIPath)
+        {
+            path = INIPath;
+        }
+        /// <summary>
+        /// Write Data to the INI File
+        /// </summary>
+        public void IniWriteValue(string Section, string Key, string Value)
+        {
+            WritePrivateProfileString(Section, Key, Value, path);
+        }
+
+        /// <summary>
+        /// Read Data Value From the Ini File
+        /// </summary>
+        public string IniReadValue(string Section, string Key)
+        {
+            StringBuilder temp = new StringBuilder(255);
+            int i = GetPrivateProfileString(Section, Key, "", temp, 255, path);
+
+            return temp.ToString();
+        }
+    }
+}
