@@ -3,3 +3,7 @@
 namespace Autodesk.AutoCAD.GraphicsInterface { internal static class NamespacePlaceholder { } }
 namespace Autodesk.AutoCAD.DatabaseServices.Filters { internal static class NamespacePlaceholder { } }
 namespace Autodesk.Windows { internal static class NamespacePlaceholder { } }
+namespace Autodesk.AutoCAD.BoundaryRepresentation { internal static class NamespacePlaceholder { } }
+namespace Autodesk.AutoCAD.GraphicsSystem { internal static class NamespacePlaceholder { } }
+namespace Autodesk.AutoCAD.LayerManager { internal static class NamespacePlaceholder { } }
+namespace Autodesk.AutoCAD.Windows { internal static class NamespacePlaceholder { } }

@@ -127,6 +127,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
             ((SymbolTable)DimStyleTableId.Target).Add(new DimStyleTableRecord { Name = "Standard" });
             var nod = (DBDictionary)NamedObjectsDictionaryId.Target;
             nod.SetAt("ACAD_GROUP", new DBDictionary());
+            nod.SetAt("ACAD_TABLESTYLE", new DBDictionary());
             foreach (DBObject o in objects.Values) o.openMode = null;
         }
 

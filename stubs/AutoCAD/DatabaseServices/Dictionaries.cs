@@ -66,7 +66,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public ResultBuffer Data
         {
             get => data == null ? null : new ResultBuffer(data.AsArray());
-            set => Set(ref data, value == null ? null : new ResultBuffer(value.AsArray()));
+            set => Set(ref data, value == null ? null : new ResultBuffer(value.AsArray().Select(TypedValue.Stored).ToArray()));
         }
     }
 }

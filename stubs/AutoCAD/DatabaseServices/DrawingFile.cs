@@ -248,10 +248,9 @@ namespace Autodesk.AutoCAD.DatabaseServices
                 if (code >= 10 && code <= 18 || code >= 110 && code <= 112 || code == 210 || code >= 1010 && code <= 1013 || code == 5009) return typeof(Point3d);
                 if (code == 5002) return typeof(Point2d);
                 if (code >= 38 && code <= 59 || code >= 140 && code <= 149 || code >= 460 && code <= 469 || code >= 1040 && code <= 1042 || code == 5001 || code == 5004) return typeof(double);
-                if (code >= 60 && code <= 79 || code >= 170 && code <= 179 || code >= 270 && code <= 289 || code >= 370 && code <= 389 || code >= 400 && code <= 409 || code == 1070 || code == 5003) return typeof(short);
+                if (code >= 60 && code <= 79 || code >= 170 && code <= 179 || code >= 270 && code <= 299 || code >= 370 && code <= 389 || code >= 400 && code <= 409 || code == 1070 || code == 5003) return typeof(short);
                 if (code >= 90 && code <= 99 || code >= 420 && code <= 429 || code >= 440 && code <= 459 || code == 1071 || code == 5010) return typeof(int);
                 if (code >= 160 && code <= 169) return typeof(long);
-                if (code >= 290 && code <= 299) return typeof(bool);
                 if (code >= 320 && code <= 369 || code >= 390 && code <= 399 || code == 5006) return typeof(ObjectId);
                 return typeof(object);
             }
