@@ -24,7 +24,7 @@ using Autodesk.AutoCAD.ApplicationServices;
 using System.Runtime.InteropServices;
 
 namespace LorreZo {
-  public class SMTools {
+  public partial class SMTools {
     //============================================================================
     //
     // -IMPORTANT NOTE BEFORE CHANGING EMBEDDED DLLIMPORT PATH BELOW-
@@ -97,7 +97,7 @@ namespace LorreZo {
       if (SMCOSanpCk != -1 && SMCOSanpCk != chekOsnap) {
         SMCOSnap = chekOsnap;
         performed = false;
-      } else if (SMCOSanpCk == -1 && SMCOSanpCk != SMCOSnap) {
+      } else if (SMCOSanpCk == -1 && chekOsnap != SMCOSnap) {
         SMCOSnap = chekOsnap;
         performed = false;
       }

@@ -141,22 +141,22 @@ namespace LorreZo
                 {
                     if (System.IO.File.Exists(sourceFile))
                     {
-                        smRootPath = sourceFile;
+                        smSetFile = sourceFile;
                     }
                     else if (System.IO.File.Exists(oldSource))
                     {
-                        smRootPath = oldSource;
+                        smSetFile = oldSource;
                     }
                     else
                     {
-                        smRootPath = sourceFile;
+                        smSetFile = sourceFile;
                     }
                 }
                 catch
                 {
-                    smRootPath = sourceFile;
+                    smSetFile = sourceFile;
                 }
-                return smRootPath;
+                return smSetFile;
             }
         }
         
@@ -165,7 +165,7 @@ namespace LorreZo
         {
             get
             {
-                string sourceFile = smSetFile;
+                string sourceFile = SMSetFile;
                 string strRoot;
                 try
                 {
@@ -263,7 +263,7 @@ namespace LorreZo
                 {
                     di.Create();
                 }
-                catch (Exception)
+                catch (System.Exception)
                 {
                 }
             }
@@ -428,6 +428,7 @@ namespace LorreZo
             if ("" == txt.Trim())
             {
                 errString = "Requires at least one character.";
+                return true;
             }
             if (0 <= txt.IndexOfAny(name))
             {
@@ -458,7 +459,7 @@ namespace LorreZo
                 sign = "";
             }
 
-            string sido = Converter.DistanceToString(station, DistanceUnitFormat.Decimal, precision);
+            string sido = Converter.DistanceToString(Math.Abs(station), DistanceUnitFormat.Decimal, precision);
             long q;
             if (precision == 0)
             {
@@ -673,11 +674,11 @@ namespace LorreZo
 
                     foreach (char c in rowA)
                     {
-                        rowANum = rowANum + c;
+                        rowANum = rowANum * 26 + c - 64;
                     }
                     foreach (char c in rowB)
                     {
-                        rowBNum = rowBNum + c;
+                        rowBNum = rowBNum * 26 + c - 64;
                     }
 
                     regex = new System.Text.RegularExpressions.Regex(@"[A-Z]+");

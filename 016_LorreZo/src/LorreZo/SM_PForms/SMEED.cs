@@ -6,6 +6,7 @@ using Autodesk.AutoCAD.EditorInput;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Geometry;
 
+[assembly: CommandClass(typeof(LorreZo.SMEED))]
 namespace LorreZo
 {
     class SMEED

@@ -122,6 +122,8 @@ namespace LorreZo
                         pLine.AddVertexAt(i, pt, b, s, e);
                         i++;
                     }
+                    pLine.Closed = closed;
+                    pLine.Elevation = elevation;
                     BlockTable bt = ts.GetObject(db.BlockTableId, OpenMode.ForRead) as BlockTable;
                     BlockTableRecord btr = ts.GetObject(db.CurrentSpaceId, OpenMode.ForWrite) as BlockTableRecord;
                     btr.AppendEntity(pLine);
