@@ -20,6 +20,7 @@ using Autodesk.Civil.Roadway.DatabaseServices;
 
 
 
+[assembly: CommandClass(typeof(VellaVo.C3DTools.C3DCorridors))]
 namespace VellaVo.C3DTools
 {
     class C3DCorridors
@@ -174,9 +175,11 @@ namespace VellaVo.C3DTools
                     Corridor objectCorridor;
                     objectCorridor = (Corridor)ObjTrans.GetObject(arcid, OpenMode.ForWrite);
                     BaselineCollection objectBaselines = objectCorridor.Baselines;
+                    int baselinenumber = 1;
                     foreach (Baseline objectBaseline in objectBaselines)
                     {
                         string objectBaseName = objectBaseline.Name;
+                        if (objectBaseName == "") objectBaseName = "No Name " + baselinenumber++;
                         if (CorrBasln == objectBaseName)
                         {
                             ObjectId BaseAlignment = ((BaseBaseline)objectBaseline).AlignmentId;
@@ -480,9 +483,11 @@ namespace VellaVo.C3DTools
                     Corridor objectCorridor;
                     objectCorridor = (Corridor)ObjTrans.GetObject(arcid, OpenMode.ForWrite);
                     BaselineCollection objectBaselines = objectCorridor.Baselines;
+                    int baselinenumber = 1;
                     foreach (Baseline objectBaseline in objectBaselines)
                     {
                         string objectBaseName = objectBaseline.Name;
+                        if (objectBaseName == "") objectBaseName = "No Name " + baselinenumber++;
                         if (corrBasn == objectBaseName)
                         {
                             ObjectId BaseAlignment = ((Autodesk.Civil.Roadway.DatabaseServices.BaseBaseline)objectBaseline).AlignmentId;

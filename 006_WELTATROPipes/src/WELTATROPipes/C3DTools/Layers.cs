@@ -12,6 +12,7 @@ using Autodesk.Civil.DatabaseServices;
 using Autodesk.Civil.ApplicationServices;
 using Autodesk.Civil.Settings;
 
+[assembly: CommandClass(typeof(VellaVo.C3DTools.Layers))]
 namespace VellaVo.C3DTools
 {
     class Layers

@@ -14,6 +14,7 @@ using Arc = Autodesk.AutoCAD.DatabaseServices.Arc;
 using Polyline = Autodesk.AutoCAD.DatabaseServices.Polyline;
 using Exception = System.Exception;
 
+[assembly: CommandClass(typeof(VellaVo.C3DTools.C3DPressurePipes))]
 namespace VellaVo.C3DTools
 {
     class C3DPressurePipes

@@ -10,6 +10,7 @@ using Autodesk.Civil.ApplicationServices;
 using Autodesk.Civil.DatabaseServices;
 using Autodesk.Civil.Runtime;
 
+[assembly: CommandClass(typeof(VellaVo.C3DTools.C3DAbbreviations))]
 namespace VellaVo.C3DTools
 {
     class C3DAbbreviations
@@ -34,7 +35,7 @@ namespace VellaVo.C3DTools
                 ObjectId PointId = civDoc.CogoPoints.GetPointByPointNumber(PointNum);
                 
                 //Cast to the typed object
-                CogoPoint civpoint = PointId.GetObject(OpenMode.ForRead) as CogoPoint;
+                CogoPoint civpoint = PointId.GetObject(OpenMode.ForWrite) as CogoPoint;
 
                 civpoint.ApplyDescriptionKeys();
 

@@ -10,6 +10,7 @@ using Autodesk.Civil.ApplicationServices;
 using Autodesk.Civil.DatabaseServices;
 using Autodesk.Civil.Runtime;
 
+[assembly: CommandClass(typeof(VellaVo.C3DTools.C3DCOGOPoints))]
 namespace VellaVo.C3DTools
 {
     class C3DCOGOPoints

@@ -9,6 +9,7 @@ using Autodesk.AutoCAD.Geometry;
 using Autodesk.Civil.DatabaseServices;
 using Autodesk.Civil.ApplicationServices;
 
+[assembly: CommandClass(typeof(VellaVo.C3DTools.C3DPipeNetworks))]
 namespace VellaVo.C3DTools
 {
 	class C3DPipeNetworks
@@ -205,8 +206,8 @@ namespace VellaVo.C3DTools
 
                 try
                 {
-                    endElev = civPipe.EndOffset;
-                    endStation = civPipe.EndStation;
+                    flowRate = civPipe.StartStation;
+                    highFlow = civPipe.StartOffset;
                 }
                 catch
                 { 
@@ -294,10 +295,10 @@ namespace VellaVo.C3DTools
                 //newly added 1 Dec 2010
                 Point3d startPt = civPipe.StartPoint;
                 Point3d endPt = civPipe.EndPoint;
-                double depthFactor = -(IW / 2);
+                double depthFactor = -(ID / 2);
                 double startInvert = startPt.Z + depthFactor;
                 double endInvert = endPt.Z + depthFactor;
-                depthFactor = OW / 2;
+                depthFactor = OD / 2;
                 double startCover = startPt.Z + depthFactor;
                 double endCover = endPt.Z + depthFactor;
 
@@ -1294,7 +1295,7 @@ namespace VellaVo.C3DTools
                 ProfileViewPressurePart pvPressurePart = myT.GetObject(entID, OpenMode.ForRead) as ProfileViewPressurePart;
                 if (pvPressurePart != null)
                 {
-                    Part modelPressurePart = myT.GetObject(pvPressurePart.ModelPartId, OpenMode.ForRead) as Part;
+                    PressurePart modelPressurePart = myT.GetObject(pvPressurePart.ModelPartId, OpenMode.ForRead) as PressurePart;
                     if (modelPressurePart != null)
                     {
                         networkName = modelPressurePart.NetworkName;
@@ -1351,7 +1352,7 @@ namespace VellaVo.C3DTools
             // For each add to arraylist
             TypedValue[] tvs = resBuf.AsArray();
 
-            int tvCount = rbAsArray.Length - 2;
+            int tvCount = rbAsArray.Length - 1;
 
             for (int i = 1; i < tvCount; i++)
             {
