@@ -13,6 +13,32 @@ using Entity = Autodesk.AutoCAD.DatabaseServices.Entity;
 
 namespace LorreZo.Tests
 {
+    /// <summary>Tests on a new drawing holding the Civil drawing; LISP calls name its objects as {name}.</summary>
+    public abstract class CivilDrawingTests
+    {
+        protected readonly Host Host = new Host();
+        protected readonly Dictionary<string, string> Handles;
+        protected CivilDrawingTests() { Handles = CivilDrawing.Build(Host.Database); }
+
+        protected string Lisp(string call)
+        {
+            foreach (var h in Handles) call = call.Replace("{" + h.Key + "}", h.Value);
+            return Host.Lisp(call);
+        }
+
+        protected string Expect(string printed)
+        {
+            foreach (var h in Handles) printed = printed.Replace("{" + h.Key + "}", h.Value);
+            return printed;
+        }
+
+        protected T Open<T>(string name) where T : DBObject
+        {
+            using (Transaction tr = Host.Database.TransactionManager.StartTransaction())
+                return (T)tr.GetObject(Host.Database.GetObjectId(false, Handle.Parse(Handles[name]), 0), OpenMode.ForRead);
+        }
+    }
+
     public static class CivilDrawing
     {
         /// <summary>Builds the drawing; returns the handles of its objects by name.</summary>
