@@ -73,7 +73,7 @@ namespace Autodesk.AutoCAD.Geometry
     public partial struct Matrix3d
     {
         private readonly double[] m;
-        private Matrix3d(double[] values) { m = values; }
+        public Matrix3d(double[] values) { m = values; }
         private double[] M => m ?? new double[] { 1, 0, 0, 0, 0, 1, 0, 0, 0, 0, 1, 0, 0, 0, 0, 1 };
         public static Matrix3d Identity => new Matrix3d(null);
         public double this[int row, int col] => M[row * 4 + col];

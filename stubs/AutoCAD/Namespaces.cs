@@ -7,3 +7,4 @@ namespace Autodesk.AutoCAD.BoundaryRepresentation { internal static class Namesp
 namespace Autodesk.AutoCAD.GraphicsSystem { internal static class NamespacePlaceholder { } }
 namespace Autodesk.AutoCAD.LayerManager { internal static class NamespacePlaceholder { } }
 namespace Autodesk.AutoCAD.Windows { internal static class NamespacePlaceholder { } }
+namespace Autodesk.AutoCAD.Interop.Common { internal static class NamespacePlaceholder { } }

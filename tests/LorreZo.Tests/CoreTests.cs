@@ -330,7 +330,7 @@ namespace LorreZo.Tests
 
             Assert.Equal(Path.Combine(Support, "smart.cui"), SMTools.FindFile("smart.cui"));
             Assert.Equal(Path.Combine(Support, "TEMPLATE", "SMART.LIN"), SMTools.FindFile(@"TEMPLATE\SMART.LIN"));
-            Assert.Throws<FileNotFoundException>(() => SMTools.FindFile("smartsuite.cui"));
+            Assert.Throws<FileNotFoundException>(() => SMTools.FindFile("nosuch.cui"));
         }
     }
 }

@@ -4,8 +4,6 @@ using AcDb = Autodesk.AutoCAD.DatabaseServices;
 using AcGe = Autodesk.AutoCAD.Geometry;
 
 using SMO = VellaVo.ACADTools.SMObjects;
-using PelteRix.SM.Setup;
-using SMTool;
 
 namespace VellaVo.ACADTools
 {

@@ -3,6 +3,7 @@ using System.Linq;
 using System.IO;
 using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.DatabaseServices;
+using IniTools;
 using Autodesk.AutoCAD.DatabaseServices.Filters;
 using Autodesk.AutoCAD.EditorInput;
 using Autodesk.AutoCAD.Geometry;
@@ -206,7 +207,7 @@ namespace VellaVo.ACADTools
 				{
 					d.Create();				// Access denied From network or Success if loacl installation- admin mode
 				}
-				catch (Exception)
+				catch (System.Exception)
 				{
 					// No True Admin mode so load from network users files
 				}

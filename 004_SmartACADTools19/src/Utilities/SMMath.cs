@@ -435,7 +435,7 @@ namespace VellaVo.ACADTools
       return data;
     }
 
-    public static Bulge2Arc smBulge2Arc(Point3d stPnt, Point3d edPnt, double bulge, bool round)
+    public static Bulge2Arc smBulge2Arc(Point3d stPnt, Point3d edPnt, double bulge, bool round = false)
     {
       Bulge2Arc returnval = new Bulge2Arc();
 

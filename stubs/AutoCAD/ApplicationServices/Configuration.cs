@@ -20,6 +20,7 @@ namespace Autodesk.AutoCAD.ApplicationServices
     public partial interface IConfigurationSection
     {
         bool ContainsSubsection(string name);
+        bool Contains(string name);
         IConfigurationSection OpenSubsection(string name);
         IConfigurationSection CreateSubsection(string name);
         object ReadProperty(string name, object defaultValue);
@@ -33,6 +34,7 @@ namespace Autodesk.AutoCAD.ApplicationServices
         private readonly Dictionary<string, object> properties = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
 
         public bool ContainsSubsection(string name) => sections.ContainsKey(name);
+        public bool Contains(string name) => properties.ContainsKey(name);
         public IConfigurationSection OpenSubsection(string name) =>
             sections.TryGetValue(name, out ConfigurationSection s) ? s : throw new Runtime.Exception(Runtime.ErrorStatus.KeyNotFound, name + " not found.");
         public IConfigurationSection CreateSubsection(string name) => ContainsSubsection(name) ? sections[name] : sections[name] = new ConfigurationSection();

@@ -14,6 +14,11 @@ namespace Autodesk.AutoCAD.DatabaseServices
     public enum Poly2dType { SimplePoly = 0, FitCurvePoly = 1, QuadSplinePoly = 2, CubicSplinePoly = 3 }
     public enum Poly3dType { SimplePoly = 0, QuadSplinePoly = 1, CubicSplinePoly = 2 }
 
+}
+
+// The point and number collections are in Geometry, as AutoCAD has them.
+namespace Autodesk.AutoCAD.Geometry
+{
     public partial class Point3dCollection : IEnumerable
     {
         private readonly List<Point3d> points = new List<Point3d>();
@@ -47,6 +52,10 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public IEnumerator GetEnumerator() => values.GetEnumerator();
     }
 
+}
+
+namespace Autodesk.AutoCAD.DatabaseServices
+{
     public partial class DBObjectCollection : IEnumerable, IDisposable
     {
         private readonly List<DBObject> objects = new List<DBObject>();

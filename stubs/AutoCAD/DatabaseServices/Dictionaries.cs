@@ -29,6 +29,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         {
             if (db != null) AssertWriteEnabled();
             ObjectId id = db.AddObject(value, ObjectId);
+            if (key == "*") for (int n = 1; Contains(key = "*A" + n); n++) { }
             int i = IndexOf(key);
             if (i >= 0)
             {

@@ -41,7 +41,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public ObjectId TextStyle { get => textStyle; set => Set(ref textStyle, value); }
         public AnnotativeStates Annotative { get => annotative; set => Set(ref annotative, value); }
 
-        internal override IEnumerable<Point3d> ExtentPoints() { yield return position; }
+        internal override IEnumerable<Point3d> ExtentPoints() => TextBox();
 
         public override void TransformBy(Matrix3d m)
         {

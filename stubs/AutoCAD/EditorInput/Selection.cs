@@ -56,6 +56,11 @@ namespace Autodesk.AutoCAD.EditorInput
                 return Matrix3d.AlignCoordinateSystem(Point3d.Origin, Vector3d.XAxis, Vector3d.YAxis, Vector3d.ZAxis,
                     db.Ucsorg, db.Ucsxdir, db.Ucsydir, db.Ucsxdir.CrossProduct(db.Ucsydir));
             }
+            set
+            {
+                CoordinateSystem3d cs = value.CoordinateSystem3d;
+                document.Database.SetVariable("UCSORG", cs.Origin); document.Database.SetVariable("UCSXDIR", cs.Xaxis); document.Database.SetVariable("UCSYDIR", cs.Yaxis);
+            }
         }
 
         /// <summary>The drawing has no viewport objects: the view is seen through none.</summary>

@@ -9,6 +9,7 @@ using Autodesk.AutoCAD.Geometry;
 using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.Colors;
 using Autodesk.AutoCAD.DatabaseServices;
+using IniTools;
 using ACADApp = Autodesk.AutoCAD.ApplicationServices.Core.Application;
 
 namespace VellaVo.ACADTools

@@ -1,5 +1,4 @@
 using Autodesk.AutoCAD.EditorInput;
-using SmartCivil;
 
 namespace VellaVo.ACADTools
 {

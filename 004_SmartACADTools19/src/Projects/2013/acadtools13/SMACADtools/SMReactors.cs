@@ -9,9 +9,6 @@ using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.Windows;
 using SMDRAWING = System.Drawing;
-using VELLAVO.LorreZoCom;
-using VELLAVO.Configuration;
-using VELLAVO.GIS3D;
 
 namespace VellaVo.ACADTools
 {
