@@ -82,7 +82,9 @@ namespace VellaVo.ACADTools
                         newDBText.Height = hgt;
                     }
                     // Add new text object to drawing
-                    return SMObjects.addEntityToCurrentDatabase(newDBText);
+                    ObjectId textId = SMObjects.addEntityToCurrentDatabase(newDBText);
+                    trans.Commit();
+                    return textId;
                 }
             }
             catch
@@ -127,7 +129,9 @@ namespace VellaVo.ACADTools
                     newDBText.Height = txtHgt;
                     newDBText.WidthFactor = txtWF;
                     // Add new text object to drawing
-                    return SMObjects.addEntityToCurrentDatabase(newDBText);
+                    ObjectId textId = SMObjects.addEntityToCurrentDatabase(newDBText);
+                    trans.Commit();
+                    return textId;
                 }
             }
             catch

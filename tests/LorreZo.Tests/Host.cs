@@ -41,6 +41,9 @@ namespace LorreZo.Tests
 
         public string Lisp(string expression) => CommandLine.Lisp(expression);
 
+        /// <summary>Types the lines the next prompts of a library call read.</summary>
+        public void Type(params string[] lines) => input.Lines = lines;
+
         private static string FindRoot()
         {
             for (var d = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory); d != null; d = d.Parent)

@@ -197,6 +197,7 @@ namespace VellaVo.ACADTools
 			if ("" == (txt.Trim()))
 			{
 				errString = "Requires at least one character.";
+				return true;
 			}
 
 			if (0 <= (txt.IndexOfAny(TxtBad1)))
@@ -795,11 +796,11 @@ namespace VellaVo.ACADTools
 
 					foreach (char ch in aNum)
 					{
-						aNumSum += ch;
+						aNumSum = aNumSum * 26 + ch - 64;
 					}
 					foreach (char ch in bNum)
 					{
-						bNumSum += ch;
+						bNumSum = bNumSum * 26 + ch - 64;
 					}
 
 					patternA = new Regex(@"[A-Z]+");

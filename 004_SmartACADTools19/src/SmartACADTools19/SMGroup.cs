@@ -97,14 +97,9 @@ namespace VellaVo.ACADTools
                             grpDrTmp.Erase();
                             flg = true;
                         }
-                        else
-                        {
-                            lDrBObj = acTrans.GetObject(objId, OpenMode.ForWrite);
-                            lDrBObj.Erase();
-                        }
                     }
 
-                    if (gd.Count == 0)
+                    if (!flg)
                     {
                         DBObject lBTmp = acTrans.GetObject(objId, OpenMode.ForWrite);
                         lBTmp.Erase();

@@ -63,7 +63,7 @@ namespace VellaVo.ACADTools
         
               if(! tBTR.IsErased )
               {
-                if(includeXREF || tBTR.IsFromExternalReference)
+                if((includeXREF || !tBTR.IsFromExternalReference) && (!onlyXREF || tBTR.IsFromExternalReference))
                   retVal.Add(tBTR.Name);
               }
             }

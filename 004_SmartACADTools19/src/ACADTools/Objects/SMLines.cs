@@ -29,6 +29,7 @@ namespace VellaVo.ACADTools
                 {
                     ply.Closed = closed;
                 }
+                ply.Elevation = elevation;
                 plyId = SMO.addEntityToCurrentDatabase(ply);
             }
             catch (System.Exception)
@@ -54,6 +55,7 @@ namespace VellaVo.ACADTools
                 {
                     ply.Closed = closed;
                 }
+                ply.Elevation = elevation;
                 plyId = SMO.addEntityToCurrentDatabase(ply);
             }
             catch (System.Exception)
@@ -85,6 +87,7 @@ namespace VellaVo.ACADTools
                 {
                     ply.Closed = closed;
                 }
+                ply.Elevation = elevation;
                 plyId = SMO.addEntityToCurrentDatabase(ply);
             }
             catch (System.Exception)

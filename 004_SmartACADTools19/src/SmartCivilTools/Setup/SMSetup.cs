@@ -12,6 +12,8 @@ using Autodesk.AutoCAD.DatabaseServices;
 using IniTools;
 using ACADApp = Autodesk.AutoCAD.ApplicationServices.Core.Application;
 
+[assembly: CommandClass(typeof(VellaVo.ACADTools.SMSetup))]
+
 namespace VellaVo.ACADTools
 {
   /// <summary>
@@ -136,13 +138,13 @@ namespace VellaVo.ACADTools
 
   		SMTools.SetDwg("Architectural", GetArchitecturalType());
 			SMTools.SetDwg("StyleDimension", GetStyleDimension());
-			SMTools.SetDwg("ProfileSmall", GetStylePlanviewSmall());
-			SMTools.SetDwg("ProfileMedium", GetStylePlanviewMedium());
-			SMTools.SetDwg("ProfileLarge", GetStylePlanviewLarge());
+			SMTools.SetDwg("ProfileSmall", GetStyleProfileSmall());
+			SMTools.SetDwg("ProfileMedium", GetStyleProfileMedium());
+			SMTools.SetDwg("ProfileLarge", GetStyleProfileLarge());
 			SMTools.SetDwg("StreetMain", GetStyleStreetMain());
 			SMTools.SetDwg("StreetSide", GetStyleStreetSide());
-			SMTools.SetDwg("LotRegular", GetStylePlanviewLarge());
-			SMTools.SetDwg("LotShadow", GetStyleShadowed());
+			SMTools.SetDwg("LotRegular", GetStyleLotRegular());
+			SMTools.SetDwg("LotShadow", GetStyleLotShadowed());
     }
 
     /// <summary>
@@ -250,7 +252,7 @@ namespace VellaVo.ACADTools
         scalesInfo.IniWriteValue("Styles", "LTS:HGT", "0.20");
         scalesInfo.IniWriteValue("Styles", "LTS:W_FAC", "1.0");
         scalesInfo.IniWriteValue("Styles", "LTS:OB_ANG", "0.00");
-        scalesInfo.IniWriteValue("Styles", "ANNOTATIVE:TYPE", "0");
+        scalesInfo.IniWriteValue("Drawing", "ANNOTATIVE:TYPE", "0");
 
         drawingValues.HorizontalScale = 40;
         drawingValues.UnitType = "Feet";
@@ -311,7 +313,6 @@ namespace VellaVo.ACADTools
         s.GetDwgName = "LotShadow";
         drawingValues.TextStyles[9] = s;
       }
-      else
       {
         scalesInfo = new IniFile(fileName);
         drawingValues.HorizontalScale = SetINIDrawing(scalesInfo, "HORIZ_S", 40.0);
@@ -351,21 +352,6 @@ namespace VellaVo.ACADTools
         drawingValues.TextStyles[8] = SetINIStyle(scalesInfo, "LTR:", drawingValues.TextStyles[2], "Lot Regular", "LotRegular");
         drawingValues.TextStyles[9] = SetINIStyle(scalesInfo, "LTS:", drawingValues.TextStyles[11], "Lot Shadow", "LotShadow");
       }
-
-      drawingValues.TextStyles.Add(drawingValues.TextStyles[0]);
-      drawingValues.TextStyles.Add(drawingValues.TextStyles[1]);
-      drawingValues.TextStyles.Add(drawingValues.TextStyles[2]);
-      drawingValues.TextStyles.Add(drawingValues.TextStyles[3]);
-      drawingValues.TextStyles.Add(drawingValues.TextStyles[4]);
-      drawingValues.TextStyles.Add(drawingValues.TextStyles[5]);
-      drawingValues.TextStyles.Add(drawingValues.TextStyles[6]);
-      drawingValues.TextStyles.Add(drawingValues.TextStyles[7]);
-      drawingValues.TextStyles.Add(drawingValues.TextStyles[8]);
-      drawingValues.TextStyles.Add(drawingValues.TextStyles[9]);
-      drawingValues.TextStyles.Add(drawingValues.TextStyles[10]);
-      drawingValues.TextStyles.Add(drawingValues.TextStyles[11]);
-      drawingValues.TextStyles.Add(drawingValues.TextStyles[12]);
-      drawingValues.TextStyles.Add(drawingValues.TextStyles[13]);
 
       ACADApp.SetSystemVariable("LUPREC", drawingValues.LinearPrecision);
       ACADApp.SetSystemVariable("AUPREC", drawingValues.AngularPrec);
@@ -1621,8 +1607,8 @@ namespace VellaVo.ACADTools
           while (!sr.EndOfStream)
           {
             strRead = sr.ReadLine();
-            li = strRead.Substring(0, 1);
-            if (";" != li || "" != li || " " != li)
+            li = (strRead + " ").Substring(0, 1);
+            if (";" != li && "" != li && " " != li)
             {
               li = strRead.Substring(0, 5);
               try
@@ -1659,7 +1645,7 @@ namespace VellaVo.ACADTools
               }
 
             }
-            if (0 == Math.DivRem(iRec, 50, out mod))
+            if (0 == iRec % 50)
             {
               SMTools.LoadCycle("\rLoading <" + templateName + "> layer database: ");
             }

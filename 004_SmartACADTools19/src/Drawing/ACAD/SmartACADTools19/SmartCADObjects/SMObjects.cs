@@ -640,7 +640,7 @@ namespace VellaVo.ACADTools
                     // update when the polyline is modified.
 
                     // Set the associative property to true.
-                    habj.Associative = true;
+                    habj.Associative = associative;
                     // Add the hatch to the same space as the polyline.
                     edges.Add(objId);
 
@@ -675,6 +675,7 @@ namespace VellaVo.ACADTools
             catch (System.Exception ex)
             {
                 var errMessage = ex.Message;
+                objIdHatch = ObjectId.Null;
                 EditorUtils.Write("\nError creating Hatch. ");
             }
             return objIdHatch;
