@@ -10,7 +10,6 @@ namespace Autodesk.AutoCAD.Geometry
         private readonly Vector3d u, v;
         public Plane() : this(Point3d.Origin, Vector3d.XAxis, Vector3d.YAxis) { }
         public Plane(Point3d origin, Vector3d uAxis, Vector3d vAxis) { this.origin = origin; u = uAxis.GetNormal(); v = u.CrossProduct(vAxis).CrossProduct(u).GetNormal(); }
-        public Vector3d Normal => u.CrossProduct(v);
         internal Point2d ToPlane(Vector3d w) => new Point2d(w.DotProduct(u), w.DotProduct(v));
         internal Point3d PointOrigin => origin;
     }

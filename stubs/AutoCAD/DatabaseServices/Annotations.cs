@@ -52,7 +52,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
     public partial class AlignedDimension : Dimension
     {
         internal Point3d xLine1Point, xLine2Point, dimLinePoint;
-        public AlignedDimension() { }
         public AlignedDimension(Point3d xLine1Point, Point3d xLine2Point, Point3d dimLinePoint, string dimensionText, ObjectId dimensionStyle)
         {
             this.xLine1Point = xLine1Point; this.xLine2Point = xLine2Point; this.dimLinePoint = dimLinePoint; this.dimensionText = dimensionText;

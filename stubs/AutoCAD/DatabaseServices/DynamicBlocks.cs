@@ -30,8 +30,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
     {
         private readonly List<DynamicBlockReferenceProperty> properties;
         internal DynamicBlockReferencePropertyCollection(List<DynamicBlockReferenceProperty> properties) { this.properties = properties; }
-        public int Count => properties.Count;
-        public DynamicBlockReferenceProperty this[int index] => properties[index];
         public IEnumerator GetEnumerator() => properties.GetEnumerator();
     }
 
@@ -42,7 +40,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         internal DynamicBlockReferenceProperty(BlockReference owner, BlockTableRecord.DynamicParameter parameter) { this.owner = owner; this.parameter = parameter; }
         public string PropertyName => parameter.Name;
         public DynamicBlockReferencePropertyUnitsType UnitsType => parameter.UnitsType;
-        public bool ReadOnly => false;
         public object Value
         {
             get => owner.dynamicValues.TryGetValue(parameter.Name, out object v) ? v : parameter.Value;

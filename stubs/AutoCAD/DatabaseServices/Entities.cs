@@ -25,7 +25,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         internal bool associative;
 
         public void SetHatchPattern(HatchPatternType patType, string patName) { AssertWriteEnabled(); patternType = patType; patternName = patName; }
-        public HatchPatternType PatternType => patternType;
         public string PatternName => patternName;
         public double PatternScale { get => patternScale; set => Set(ref patternScale, value); }
         public double PatternAngle { get => patternAngle; set => Set(ref patternAngle, value); }
@@ -95,8 +94,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public Vector3d MajorAxis => majorAxis;
         public Vector3d MinorAxis => new Vector3d(-majorAxis.Y, majorAxis.X, 0) * radiusRatio;
         public double RadiusRatio => radiusRatio;
-        public double StartAngle => startAngle;
-        public double EndAngle => endAngle;
         internal override List<Segment> Segments()
         {
             int n = 72;
@@ -113,8 +110,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         internal List<Point3d> vertices = new List<Point3d>();
         internal bool isSplined;
         public bool IsSplined { get => isSplined; set => Set(ref isSplined, value); }
-        public int NumVertices => vertices.Count;
-        public Point3d VertexAt(int index) => vertices[index];
         public bool AppendVertex(Point3d pt) { AssertWriteEnabled(); vertices.Add(pt); return true; }
         internal override List<Segment> Segments() =>
             Enumerable.Range(0, Math.Max(0, vertices.Count - 1)).Select(i => Segment.Straight(vertices[i], vertices[i + 1], i, i + 1)).ToList();
@@ -127,8 +122,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
         internal Point3d position;
         internal double bulge;
         internal Vertex2dType vertexType;
-        public Point3d Position { get => position; set => Set(ref position, value); }
-        public double Bulge { get => bulge; set => Set(ref bulge, value); }
+        public Point3d Position => position;
+        public double Bulge => bulge;
         public Vertex2dType VertexType => vertexType;
     }
 
@@ -137,7 +132,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
     {
         internal Point3d position;
         internal Vertex3dType vertexType;
-        public Point3d Position { get => position; set => Set(ref position, value); }
+        public Point3d Position => position;
         public Vertex3dType VertexType => vertexType;
     }
 }

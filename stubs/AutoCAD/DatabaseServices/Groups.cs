@@ -13,17 +13,12 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         public Group() { }
         public Group(string grpDesc, bool selectable) { description = grpDesc; this.selectable = selectable; }
-        public string Description { get => description; set => Set(ref description, value); }
-        public bool Selectable { get => selectable; set => Set(ref selectable, value); }
+        public string Description => description;
         /// <summary>The group's key in the group dictionary; anonymous groups get *A1, *A2...</summary>
         public string Name => ownerId.IsValid ? ((DBDictionary)ownerId.Target).NameAt(ObjectId) : "";
-        public bool IsAnonymous => Name.StartsWith("*");
-        public int NumEntities => GetAllEntityIds().Length;
 
-        public void Append(ObjectId id) { AssertWriteEnabled(); entities.Add(id); }
         public void Append(ObjectIdCollection ids) { AssertWriteEnabled(); entities.AddRange(ids.Cast<ObjectId>()); }
         public void InsertAt(int index, ObjectIdCollection ids) { AssertWriteEnabled(); entities.InsertRange(index, ids.Cast<ObjectId>()); }
-        public bool Has(Entity entity) => entities.Contains(entity.ObjectId);
         /// <summary>The members not erased.</summary>
         public ObjectId[] GetAllEntityIds() => entities.Where(id => id.IsValid && !id.IsErased).ToArray();
     }
@@ -53,6 +48,5 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public void MoveToBottom(ObjectIdCollection objectIds) => Move(objectIds, l => 0);
         public void MoveAbove(ObjectIdCollection objectIds, ObjectId target) => Move(objectIds, l => l.IndexOf(target) + 1);
         public void MoveBelow(ObjectIdCollection objectIds, ObjectId target) => Move(objectIds, l => System.Math.Max(0, l.IndexOf(target)));
-        public ObjectIdCollection GetFullDrawOrder(byte honorSortentsMask) => new ObjectIdCollection(Block.entities.Where(id => !id.IsErased).ToArray());
     }
 }

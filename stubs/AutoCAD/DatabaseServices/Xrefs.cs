@@ -12,8 +12,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
     {
         internal bool isFromOverlayReference, isUnloaded;
         public string PathName { get => pathName; set => Set(ref pathName, value); }
-        public bool IsFromOverlayReference => isFromOverlayReference;
-        public bool IsUnloaded => isUnloaded;
     }
 
     public partial class Database

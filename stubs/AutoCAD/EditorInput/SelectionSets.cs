@@ -24,7 +24,6 @@ namespace Autodesk.AutoCAD.EditorInput
         public void SetImpliedSelection(ObjectId[] selectedObjects) => implied = selectedObjects ?? new ObjectId[0];
         public PromptSelectionResult SelectImplied() => Result(implied);
         public PromptSelectionResult SelectPrevious() => Result(previous);
-        internal void SetPrevious(IEnumerable<ObjectId> ids) => previous = ids.ToArray();
 
         public PromptSelectionResult SelectLast()
         {
