@@ -134,8 +134,16 @@ namespace AcadConsole
                 case bool b: return b ? "T" : "nil";
                 case ResultBuffer rb: return PrintValues(rb.AsArray());
                 case TypedValue tv: return PrintValues(new[] { tv });
-                default: return Atom(value) ?? "nil";
+                default: return Atom(value) ?? VlaObject(value);
             }
+        }
+
+        /// <summary>A COM object is a VLA-object to LISP, shown by its interface and address; anything else is nil.</summary>
+        private static string VlaObject(object v)
+        {
+            Type t = v.GetType();
+            if (t.Namespace == null || !t.Namespace.Contains(".Interop")) return "nil";
+            return "#<VLA-OBJECT " + (t.GetInterface("I" + t.Name)?.Name ?? t.Name) + " " + System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(v).ToString("x16") + ">";
         }
 
         private static string PrintValues(TypedValue[] values)

@@ -81,4 +81,3 @@ namespace Autodesk.Civil.ApplicationServices
 }
 
 namespace Autodesk.Civil.Runtime { internal static class NamespacePlaceholder { } }
-namespace Autodesk.Civil.Land.DatabaseServices { internal static class NamespacePlaceholder { } }
