@@ -8,9 +8,10 @@ using Autodesk.AutoCAD.Interop;
 using Autodesk.AutoCAD.Interop.Common;
 using Autodesk.AutoCAD.Runtime;
 
+[assembly: CommandClass(typeof(LorreZo.CommandTest))]
 namespace LorreZo
 {
-  public class CommandTest
+  public partial class CommandTest
   {
     [CommandMethod("BigList")]
     public void aplaceoffun()

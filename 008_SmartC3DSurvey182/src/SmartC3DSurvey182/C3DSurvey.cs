@@ -11,6 +11,7 @@ using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.Civil.AeccUiMgd;
 using Autodesk.AutoCAD.Runtime;
 
+[assembly: CommandClass(typeof(VellaVo.C3DTools.C3DSurvey))]
 namespace VellaVo.C3DTools
 {
     class C3DSurvey
@@ -58,8 +59,7 @@ namespace VellaVo.C3DTools
 
             try
             {
-                g_oCivilSurveyApp = new AeccSurveyApplication();
-                g_oCivilSurveyApp.GetInterfaceObject(sInterFaceObject);
+                g_oCivilSurveyApp = (AeccSurveyApplication)((Autodesk.AutoCAD.Interop.IAcadApplication)Autodesk.AutoCAD.ApplicationServices.Application.AcadApplication).GetInterfaceObject(sInterFaceObject);
             }
             catch
             {

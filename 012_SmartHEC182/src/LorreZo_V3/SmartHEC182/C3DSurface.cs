@@ -27,6 +27,12 @@ using Autodesk.AutoCAD.Colors;
 
 using Surface = Autodesk.Civil.Land.DatabaseServices.Surface;
 
+using VellaVo.C3DTools;
+
+using VellaVo.ACADTools;
+
+[assembly: CommandClass(typeof(LorreZo.C3DSurface))]
+
 
 
 namespace LorreZo
@@ -558,7 +564,7 @@ namespace LorreZo
                     catch
 
                     {
-
+                        throw;
                     }
 
                     tr.Commit();
@@ -712,7 +718,7 @@ namespace LorreZo
                     foreach (ObjectId acObjId in acDoc.GetSurfaceIds())
                     {
 
-                        Surface acSurf = acObjId.GetObject(OpenMode.ForRead) as Surface;
+                        Surface acSurf = acObjId.GetObject(OpenMode.ForWrite) as Surface;
 
 
 
@@ -865,7 +871,7 @@ namespace LorreZo
 
 
 
-            if ((count - 1) < lastpos)
+            if (lastpos < (count - 1))
             {
 
                 ed.WriteMessage("\n; error too many arguments: surfaceName, contour handles list ");

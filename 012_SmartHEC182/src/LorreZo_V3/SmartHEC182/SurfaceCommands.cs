@@ -10,6 +10,7 @@ using Autodesk.AutoCAD.Colors;
 using Autodesk.AutoCAD.GraphicsInterface;
 using Autodesk.Civil.Land;
 using Autodesk.Civil.Land.DatabaseServices;
+using VellaVo.C3DTools;
 
 
 namespace LorreZo
@@ -84,7 +85,7 @@ namespace LorreZo
         }
     }
 
-    public class CommandTest
+    public partial class CommandTest
     {
     }
 }
