@@ -202,7 +202,7 @@ namespace VellaVo.ACADTools
                                     }
                                 }
                                 else
-                                    doIt = false;
+                                    doIt = "?" == elvTxt;
 
                                 if (doIt)
                                 {

@@ -54,7 +54,7 @@ namespace VellaVo.ACADTools
                         else
                         {
                             MText mtxt = obj as MText;
-                            double txtHgtBg = 1 + Convert.ToDouble(SMTools.SetEnv("Anno:MaskOffset", "0.10", ""));
+                            double txtHgtBg = 1 + Convert.ToDouble(SMTools.SetEnv("Anno:MaskOffset", "0.10", " "));
                             mtxt.BackgroundFill = true;
                             mtxt.BackgroundScaleFactor = txtHgtBg;
                             mtxt.UseBackgroundColor = true;
@@ -610,7 +610,7 @@ namespace VellaVo.ACADTools
             }
             if (masky == true)
             {
-                offst =hgt*Convert.ToDouble(SMTools.SetEnv("Anno:MaskOffset","0.10",""));
+                offst =hgt*Convert.ToDouble(SMTools.SetEnv("Anno:MaskOffset","0.10"," "));
                 minpnt = extMaskTxt.MinPoint;
                 maxpnt = extMaskTxt.MaxPoint;
                 wp = maxpnt.X - minpnt.X;

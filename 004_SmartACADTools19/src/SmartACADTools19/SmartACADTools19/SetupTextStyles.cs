@@ -334,7 +334,7 @@ namespace VellaVo.ACADTools
 			{
 			string svalue = value.Trim();									// insure no outer spaces
 
-			if (SMString.StrFloat(svalue, 7))
+			if (SMString.StrFloat(svalue, 1))
 				{
 				lbl_error.Text = "Error: " + SMString.ErrString;
 				return true;
@@ -373,9 +373,9 @@ namespace VellaVo.ACADTools
 				{
 				string descript	= dgv_styles.Rows[rowIdx].Cells[0].Value as string;
 				string name		= dgv_styles.Rows[rowIdx].Cells[1].Value as string;
-				string sheight	= dgv_styles.Rows[rowIdx].Cells[2].Value as string;
-				string swidth	= dgv_styles.Rows[rowIdx].Cells[3].Value as string;
-				string sangle	= dgv_styles.Rows[rowIdx].Cells[4].Value as string;
+				string sheight	= Convert.ToString(dgv_styles.Rows[rowIdx].Cells[2].Value);
+				string swidth	= Convert.ToString(dgv_styles.Rows[rowIdx].Cells[3].Value);
+				string sangle	= Convert.ToString(dgv_styles.Rows[rowIdx].Cells[4].Value);
 				string font		= dgv_styles.Rows[rowIdx].Cells[5].Value as string;
 				string getdname	= dgv_styles.Rows[rowIdx].Cells[6].Value as string;
 

@@ -470,6 +470,9 @@ namespace VellaVo.ACADTools
                                     _txtJst.Add(new TypedValue(1010, _ptIns));
                                     _txtJst.Add(new TypedValue(1040, _midAng));
                                     _txtJst.Add(new TypedValue(1040, _radius));
+                                    _txtJst.Add(new TypedValue(1000, SMEED.ResultBufferGetValueAt(_rbAWs, 8)));
+                                    _txtJst.Add(new TypedValue(1000, SMEED.ResultBufferGetValueAt(_rbAWs, 9)));
+                                    _txtJst.Add(new TypedValue(1071, SMEED.ResultBufferGetValueAt(_rbAWs, 11)));
                                     _txtJst.Add(new TypedValue(1002, "}"));
                                     SMEED.SetXData(_objId, "LorreZo_ArcText", _txtJst);
                                 }
