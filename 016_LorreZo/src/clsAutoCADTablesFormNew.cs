@@ -1106,7 +1106,7 @@ namespace LorreZo
                 cb_Sheets.Items.Clear();
                 cb_NamedRange.Items.Clear();
 
-                filename = tempName;
+                this.filename = tempName;
 
                 foreach (string shtName in shtNames)
                 {

@@ -12,6 +12,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Text;
 
+[assembly: CommandClass(typeof(LorreZo.SMTables))]
 namespace LorreZo
 {
     [System.CodeDom.Compiler.GeneratedCode("System.Resources.Tools.StronglyTypedResourceBuilder", "2.0.0.0")]
@@ -95,9 +96,12 @@ namespace LorreZo
                         {
                             dist = PDR.Value;
                         }
-                        SMModifyTableStyle();
+                        if (PDR.Status == PromptStatus.OK || PDR.Status == PromptStatus.None)
+                        {
+                            SMModifyTableStyle();
 
-                        ObjectId tableId = SMCreateLinkedTable(filename, ipt, dist);
+                            ObjectId tableId = SMCreateLinkedTable(filename, ipt, dist);
+                        }
                     }
                     else
                     {
@@ -1522,7 +1526,7 @@ namespace LorreZo
                         rb = SMEED.SMResultBufferAdd(rb, 1000, colorText);
                         rb = SMEED.SMResultBufferAdd(rb, 1000, checkWidth);
                         rb = SMEED.SMResultBufferAdd(rb, 1000, System.Convert.ToString(ludt));
-                        rb = SMEED.SMResultBufferAdd(rb, 1000, SMString.SMRToS(tablescale, 2, 2));
+                        rb = SMEED.SMResultBufferAdd(rb, 1000, SMString.SMRToS(tablescale, 0, 2));
 
                         tb.XData = rb;
 

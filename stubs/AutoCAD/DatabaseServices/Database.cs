@@ -127,7 +127,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
             ((SymbolTable)DimStyleTableId.Target).Add(new DimStyleTableRecord { Name = "Standard" });
             var nod = (DBDictionary)NamedObjectsDictionaryId.Target;
             nod.SetAt("ACAD_GROUP", new DBDictionary());
-            nod.SetAt("ACAD_TABLESTYLE", new DBDictionary());
+            ((DBDictionary)nod.SetAt("ACAD_TABLESTYLE", new DBDictionary()).Target).SetAt("Standard", new TableStyle());
             foreach (DBObject o in objects.Values) o.openMode = null;
         }
 

@@ -17,7 +17,7 @@ namespace Autodesk.AutoCAD.EditorInput
         internal static readonly Dictionary<string, string> DxfNames = new Dictionary<string, string>
         {
             ["Polyline"] = "LWPOLYLINE", ["Polyline2d"] = "POLYLINE", ["Polyline3d"] = "POLYLINE", ["DBPoint"] = "POINT",
-            ["BlockReference"] = "INSERT", ["DBText"] = "TEXT", ["AttributeDefinition"] = "ATTDEF", ["AttributeReference"] = "ATTRIB",
+            ["BlockReference"] = "INSERT", ["DBText"] = "TEXT", ["AttributeDefinition"] = "ATTDEF", ["AttributeReference"] = "ATTRIB", ["Table"] = "ACAD_TABLE",
         };
 
         public PromptSelectionResult SelectAll(SelectionFilter filter)
