@@ -58,7 +58,7 @@ namespace VellaVo.ExcelTools
                     excelActiveFile = xlWorkbook.FullName;
                 }
 
-                System.Runtime.InteropServices.Marshal.FinalReleaseComObject(xlWorkbook);
+                if (xlWorkbook != null) { System.Runtime.InteropServices.Marshal.FinalReleaseComObject(xlWorkbook); }
                 System.Runtime.InteropServices.Marshal.FinalReleaseComObject(xlApp);
                 System.GC.Collect();
                 System.GC.WaitForPendingFinalizers();
@@ -97,7 +97,7 @@ namespace VellaVo.ExcelTools
                     excelActiveSheet = xlWorksheet.Name;
                 }
 
-                System.Runtime.InteropServices.Marshal.ReleaseComObject(xlWorksheet);
+                if (xlWorksheet != null) { System.Runtime.InteropServices.Marshal.ReleaseComObject(xlWorksheet); }
                 System.Runtime.InteropServices.Marshal.FinalReleaseComObject(xlApp);
                 System.GC.Collect();
                 System.GC.WaitForPendingFinalizers();
@@ -153,7 +153,7 @@ namespace VellaVo.ExcelTools
                     System.Runtime.InteropServices.Marshal.FinalReleaseComObject(xlNames);
                 }
 
-                System.Runtime.InteropServices.Marshal.FinalReleaseComObject(xlWorkbook);
+                if (xlWorkbook != null) { System.Runtime.InteropServices.Marshal.FinalReleaseComObject(xlWorkbook); }
                 System.Runtime.InteropServices.Marshal.FinalReleaseComObject(xlWorkbooks);
                 System.Runtime.InteropServices.Marshal.FinalReleaseComObject(xlApp);
                 System.GC.Collect();
@@ -217,7 +217,7 @@ namespace VellaVo.ExcelTools
                     }
                 }
 
-                System.Runtime.InteropServices.Marshal.FinalReleaseComObject(xlWorkbook);
+                if (xlWorkbook != null) { System.Runtime.InteropServices.Marshal.FinalReleaseComObject(xlWorkbook); }
                 System.Runtime.InteropServices.Marshal.FinalReleaseComObject(xlApp);
                 System.GC.Collect();
                 System.GC.WaitForPendingFinalizers();

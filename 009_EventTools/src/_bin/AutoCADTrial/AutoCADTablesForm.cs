@@ -361,7 +361,7 @@ namespace VellaVo.ExcelTools
                 cb_Sheets.Items.Clear();
                 cb_NamedRange.Items.Clear();
 
-                filename = file;
+                this.filename = file;
                 foreach (String shtName in shtNames)
                 {
                     cb_Sheets.Items.Add(shtName);
@@ -1075,8 +1075,8 @@ namespace VellaVo.ExcelTools
         private bool formatType = true;
         private bool columnMin = false;
 
-        private ArrayList textStyleNames = SMLists.GetTextStyleNames();
-        private ArrayList tableStyleNames = SMLists.GetTableStyleNames();
+        private List<string> textStyleNames = SMLists.GetTextStyleNames();
+        private List<string> tableStyleNames = SMLists.GetTableStyleNames();
         private ArrayList shtNames = new ArrayList();
         private Dictionary<string, string> dNamedRanges = new Dictionary<string, string>();
         private ArrayList namedRanges = new ArrayList();
