@@ -176,8 +176,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public DataLinkManager DataLinkManager => new DataLinkManager(this);
         /// <summary>The current table style (CTABLESTYLE).</summary>
         public ObjectId Tablestyle => ((DBDictionary)TableStyleDictionaryId.Target).GetAt((string)GetVariable("CTABLESTYLE"));
-        public int Luprec => (short)GetVariable("LUPREC");
-        public double Dimscale => (double)GetVariable("DIMSCALE");
     }
 
     /// <summary>A block of cells, from its top-left to its bottom-right cell.</summary>
@@ -395,14 +393,5 @@ namespace Autodesk.AutoCAD.Internal
             double widthFactor = textStyleId.IsValid ? ((DatabaseServices.TextStyleTableRecord)textStyleId.Target).XScale : 1.0;
             return new Geometry.Point2d(text.Length * height * widthFactor, height);
         }
-    }
-}
-
-namespace Autodesk.AutoCAD.ApplicationServices
-{
-    public static partial class Application
-    {
-        /// <summary>Shows the form as a modal window, as AutoCAD does for a plug-in's dialog.</summary>
-        public static System.Windows.Forms.DialogResult ShowModalDialog(System.Windows.Forms.Form formToShow) => formToShow.ShowDialog();
     }
 }
