@@ -1,6 +1,6 @@
-// Excel-linked tables (017's SMTables with 016's dialog and Excel tools): the commands from the command line,
-// which stop at their Excel check here (Mono gives no running Excel), then what follows that check through its
-// own public calls on drawings built through the AutoCAD API; the dialog opened as SMLT opens it.
+// Excel-linked tables (017's SMTables with 016's dialog and Excel tools) and 009's load check: the commands from
+// the command line, which stop at their Excel check here (Mono gives no running Excel), then what follows that
+// check through its own public calls on drawings built through the AutoCAD API; the dialog opened as SMLT opens it.
 using System;
 using System.Collections;
 using System.IO;
@@ -26,6 +26,15 @@ namespace LorreZo.Tests
             Assert.Equal(ExcelNotOpen, h.Command("SMLT"));
             Assert.Equal(ExcelNotOpen, h.Command("SMLinkedTable"));
             Assert.Equal(ExcelNotOpen, h.Command("SMLTU"));
+        }
+
+        [Fact]
+        public void VellaVoExcelToolsGreetOnLoadAndRefuseHostsBelowAutoCAD2010()
+        {
+            Assert.Contains("\nInitializing - VellaVo.ExcelTools. ", new Host("19.1").Output);
+            var old = new Host("17.2");
+            Assert.False(old.Loaded);
+            Assert.Contains("\nWarning: Cannot load SmartExcelTools.dll. This version was written for AutoCAD 2010 to 2012. ", old.Output);
         }
 
         [Fact]
