@@ -8,7 +8,7 @@ using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Geometry;
 using Autodesk.AutoCAD.Colors;
 using VellaVo = LorreZo;
-using VellaVoDr = LorreZo.ACADTools;
+using VellaVoDr = VellaVo.ACADTools;
 
 namespace LorreZo.SMPipe2Pline
 {

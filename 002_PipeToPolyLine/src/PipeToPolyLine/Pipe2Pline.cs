@@ -9,8 +9,7 @@ using Autodesk.AutoCAD.EditorInput;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Geometry;
 using Autodesk.AutoCAD.Colors;
-using VellaVo = LorreZo;
-using VellaVoDr = LorreZo.ACADTools;
+using VellaVoDr = VellaVo.ACADTools;
 
 namespace LorreZo.SMPipe2Pline
 {
@@ -226,7 +225,7 @@ namespace LorreZo.SMPipe2Pline
                     double angArc = VellaVoDr.SMMath.AATR(angSt, angEd);
                     double dblArcLength = angArc * dblPipeRadius;
 
-                    double LatStep = VellaVoDr.SMTools.GetDwg("LorreZoPipeLength", 10);
+                    double LatStep = VellaVoDr.SMTools.GetDwg("LorreZoPipeLength", 10.0);
 
                     if (dblPipeRadius < 50)
                     {
@@ -259,6 +258,7 @@ namespace LorreZo.SMPipe2Pline
                     }
 
                     // Now spiral along the 3D arc
+                    p2 = realStPnt; // the last vertex so far, for the "already at end?" test below
 
                     double dblStep = 0.0;
                     double dblRotateAngle = 0.0;

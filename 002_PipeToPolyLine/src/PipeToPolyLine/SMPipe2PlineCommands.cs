@@ -7,7 +7,9 @@ using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Geometry;
 using Autodesk.AutoCAD.Colors;
 using VellaVo = LorreZo;
-using VellaVoDr = LorreZo.ACADTools;
+using VellaVoDr = VellaVo.ACADTools;
+
+[assembly: CommandClass(typeof(LorreZo.SMPipe2Pline.Commands))]
 
 namespace LorreZo.SMPipe2Pline
 {
@@ -23,7 +25,7 @@ namespace LorreZo.SMPipe2Pline
             Autodesk.AutoCAD.DatabaseServices.Database db = doc.Database;
 
             Autodesk.AutoCAD.EditorInput.Editor ed = doc.Editor;
-            double dblLatStep = VellaVoDr.SMTools.GetDwg("LorreZoPipeLength", 10);
+            double dblLatStep = VellaVoDr.SMTools.GetDwg("LorreZoPipeLength", 10.0);
 
             VellaVoDr.EditorUtils.Write("\nCreate a planview 3D polyline along a Civil 3D pipe network. ");
             VellaVoDr.EditorUtils.Write("\nSettings: Chord Length = " + dblLatStep.ToString("0.00"));

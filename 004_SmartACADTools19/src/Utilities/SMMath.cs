@@ -234,7 +234,7 @@ namespace VellaVo.ACADTools
       return length;
     }
 
-    public static bool smEqual(double dbl1, double dbl2, double fuzz)
+    public static bool smEqual(double dbl1, double dbl2, double fuzz = 0.000001)
     {
       double tRes = System.Math.Abs(dbl1 - dbl2);
 
