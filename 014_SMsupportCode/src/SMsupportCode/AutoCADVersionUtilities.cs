@@ -6,59 +6,8 @@ using Autodesk.AutoCAD.Runtime;
 
 namespace VellaVo.ACADTools
 {
-    public class SMSetup
+    public partial class SMSetup
     {
-        [LispFunction("smGetAssemblies")]
-        public static ResultBuffer GetLoadedAssemblies(ResultBuffer rb)
-        {
-            System.Reflection.Assembly[] asm = System.AppDomain.CurrentDomain.GetAssemblies();
-            ResultBuffer resBuf = new ResultBuffer();
-            foreach (System.Reflection.Assembly arm in asm)
-            {
-                string name = arm.ManifestModule.Name;
-                string info = arm.FullName;
-                if (info.Contains("Version="))
-                {
-                    info = info.Substring(info.IndexOf("Version=") + "Version=".Length);
-                    info = info.Remove(info.IndexOf(','));
-                }
-                else info = "";
-                resBuf.Add(new TypedValue((int)LispDataType.ListBegin));
-                resBuf.Add(new TypedValue((int)LispDataType.Text, name));
-                resBuf.Add(new TypedValue((int)LispDataType.Text, info));
-                resBuf.Add(new TypedValue((int)LispDataType.DottedPair));
-            }
-            return resBuf;
-        }
-
-        public static System.Collections.Generic.List<string> GetLoadedAssemblies()
-        {
-            System.Reflection.Assembly[] asm = System.AppDomain.CurrentDomain.GetAssemblies();
-            System.Collections.Generic.List<string> assemblies = new System.Collections.Generic.List<string>();
-            foreach (System.Reflection.Assembly arm in asm)
-            {
-                string name = arm.ManifestModule.Name;
-                string info = arm.FullName;
-                if (info.Contains("Version="))
-                {
-                    info = info.Substring(info.IndexOf("Version=") + "Version=".Length);
-                    info = info.Remove(info.IndexOf(','));
-                }
-                else info = "";
-                assemblies.Add(name.ToUpper());
-            }
-            return assemblies;
-        }
-
-        public static bool IsCivil3D()
-        {
-            bool rslt = false;
-            System.Collections.Generic.List<string> arms = SMSetup.GetLoadedAssemblies();
-            System.Collections.Specialized.StringCollection mods = Autodesk.AutoCAD.Runtime.SystemObjects.DynamicLinker.GetLoadedModules();
-            rslt = Autodesk.AutoCAD.Runtime.SystemObjects.DynamicLinker.GetLoadedModules().Contains("AecBase.dbx".ToLower());
-            return rslt;
-        }
-
         [LispFunction("smIsCivil3d")]
         public bool smIsCivil3d(ResultBuffer resBuf)
         {
@@ -166,14 +115,6 @@ namespace VellaVo.ACADTools
                 }
             }
             return true;
-        }
-        public static double AutoCADVersion()
-        {
-            // Get the application's current version
-            Version vCurrent = Application.Version;
-            // Convert the version number to a decimal value
-            double dCurrentVer = vCurrent.Major + (vCurrent.Minor / 10.0);
-            return dCurrentVer;
         }
     }
 }

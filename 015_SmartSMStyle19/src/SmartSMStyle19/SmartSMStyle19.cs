@@ -6,9 +6,11 @@ using Autodesk.AutoCAD.Colors;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.EditorInput;
 
+[assembly: CommandClass(typeof(VellaVo.ACADTools.SMTools))]
+
 namespace VellaVo.ACADTools
 {
-  public class SMTools
+  public partial class SMTools
   {
     public static double AutoCADVersion()
     {
@@ -18,7 +20,7 @@ namespace VellaVo.ACADTools
     }
     public static string dictioaryKeyName
     {
-      get { return "RAC_DWG_Values"; }
+      get { return SMDefaults.DictioaryKeyName; }
     }
     
     private static double DTR(double angle)
@@ -101,102 +103,6 @@ namespace VellaVo.ACADTools
         }
       }
       return Result;
-    }
-    private static string GetDwg(string key, string val)
-    {
-      string Result = val;
-      Database db = Autodesk.AutoCAD.DatabaseServices.HostApplicationServices.WorkingDatabase;
-      using (Transaction tr = db.TransactionManager.StartTransaction())
-      {
-        DBDictionary NOD = (DBDictionary)tr.GetObject(db.NamedObjectsDictionaryId, OpenMode.ForRead);
-        try
-        {
-          DBDictionary smDictionary = (DBDictionary)tr.GetObject(NOD.GetAt(dictioaryKeyName), OpenMode.ForRead);
-          Xrecord valuesXrecord = (Xrecord)tr.GetObject(smDictionary.GetAt(key), OpenMode.ForRead);
-          TypedValue[] vals = valuesXrecord.Data.AsArray();
-          Result = (string)vals[0].Value;
-        }
-        catch { }
-        tr.Commit();
-      }
-      return Result;
-    }
-    
-    private static int GetDwg(string key, int val)
-    {
-      int Result = val;
-      Database db = Autodesk.AutoCAD.DatabaseServices.HostApplicationServices.WorkingDatabase;
-      using (Transaction tr = db.TransactionManager.StartTransaction())
-      {
-        DBDictionary NOD = (DBDictionary)tr.GetObject(db.NamedObjectsDictionaryId, OpenMode.ForRead);
-        try
-        {
-          DBDictionary smDictionary = (DBDictionary)tr.GetObject(NOD.GetAt(dictioaryKeyName), OpenMode.ForRead);
-          Xrecord valuesXrecord = (Xrecord)tr.GetObject(smDictionary.GetAt(key), OpenMode.ForRead);
-          TypedValue[] vals = valuesXrecord.Data.AsArray();
-          Result = (int)vals[0].Value;
-        }
-        catch { }
-        tr.Commit();
-      }
-      return Result;
-    }
-    private static double GetDwg(string key, double val)
-    {
-      double Result = val;
-      Database db = Autodesk.AutoCAD.DatabaseServices.HostApplicationServices.WorkingDatabase;
-      using (Transaction tr = db.TransactionManager.StartTransaction())
-      {
-        DBDictionary NOD = (DBDictionary)tr.GetObject(db.NamedObjectsDictionaryId, OpenMode.ForRead);
-        try
-        {
-          DBDictionary smDictionary = (DBDictionary)tr.GetObject(NOD.GetAt(dictioaryKeyName), OpenMode.ForRead);
-          Xrecord valuesXrecord = (Xrecord)tr.GetObject(smDictionary.GetAt(key), OpenMode.ForRead);
-          TypedValue[] vals = valuesXrecord.Data.AsArray();
-          Result = (double)vals[0].Value;
-        }
-        catch { }
-        tr.Commit();
-      }
-      return Result;
-    }
-    private static void SetDwg(string key, int val)
-    {
-      Database db = Autodesk.AutoCAD.DatabaseServices.HostApplicationServices.WorkingDatabase;
-      using (Transaction tr = db.TransactionManager.StartTransaction())
-      {
-        DBDictionary NOD = (DBDictionary)tr.GetObject(db.NamedObjectsDictionaryId, OpenMode.ForRead);
-        DBDictionary newDict;
-        try
-        {
-          newDict = (DBDictionary)tr.GetObject(NOD.GetAt(dictioaryKeyName), OpenMode.ForWrite);
-        }
-        catch
-        {
-          NOD.UpgradeOpen();
-          newDict = new DBDictionary();
-          NOD.SetAt(dictioaryKeyName, newDict);
-          tr.AddNewlyCreatedDBObject(newDict, true);
-        }
-        Xrecord xRec;
-        try
-        {
-          xRec = (Xrecord)tr.GetObject(newDict.GetAt(key), OpenMode.ForWrite);
-          xRec.Data = new ResultBuffer(
-            new TypedValue((int)DxfCode.Int32, val)
-          );
-        }
-        catch
-        {
-          xRec = new Xrecord();
-          xRec.Data = new ResultBuffer(
-            new TypedValue((int)DxfCode.Int32, val)
-          );
-          newDict.SetAt(key, xRec);
-          tr.AddNewlyCreatedDBObject(xRec, true);
-        }
-        tr.Commit();
-      }
     }
     private static bool styleAn(string styleName)
     {
@@ -281,7 +187,7 @@ namespace VellaVo.ACADTools
           temp.Name = "D200"; temp.Font = "DASHED"; temp.Height = 0.2; break;
         case "StyleDimension":
           temp.Name = "D100"; temp.Font = "MONOPLEX"; temp.Height = .100; break;
-        case "StreatMain":
+        case "StreetMain":
           temp.Name = "L200"; temp.Font = "MONOPLEX"; temp.Height = .200; break;
         case "StreetSide":
           temp.Name = "L150"; temp.Font = "MONOPLEX"; temp.Height = .150; break;
@@ -323,7 +229,7 @@ namespace VellaVo.ACADTools
           case "StyleShadow": StyleHeight = 0.200; break;
           case "StyleDashed": StyleHeight = 0.200; break;
           case "StyleDimension": StyleHeight = 0.100; break;
-          case "StreatMain": StyleHeight = 0.200; break;
+          case "StreetMain": StyleHeight = 0.200; break;
           case "StreetSide": StyleHeight = 0.150; break;
           case "LotRegular": StyleHeight = 0.200; break;
           case "LotShadow": StyleHeight = 0.200; break;
@@ -346,7 +252,7 @@ namespace VellaVo.ACADTools
       }
       int tilemode = (short)(Autodesk.AutoCAD.ApplicationServices.Core.Application.GetSystemVariable("TILEMODE"));
       int cvport = (short)(Autodesk.AutoCAD.ApplicationServices.Core.Application.GetSystemVariable("CVPORT"));
-      bool topAn = styleAn(paramName);
+      bool topAn = styleAn(StyleName);
       if (tilemode == 0 && 1 == cvport && !topAn)
       {
         PaperTextStyleName = StyleName + "-PS";

@@ -12,7 +12,7 @@ using Autodesk.AutoCAD.Colors;
 
 namespace VellaVo.ACADTools
 {
-    public class SMTools
+    public partial class SMTools
     {
         private const int maxResultLength = 511;
 

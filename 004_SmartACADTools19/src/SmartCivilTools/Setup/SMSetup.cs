@@ -594,6 +594,7 @@ namespace VellaVo.ACADTools
 
     #region ===============================   Reactor Functions Related Tasks   ============================================
     [LispFunction("GetAssemblies")]
+    [LispFunction("smGetAssemblies")]
     public static ResultBuffer GetLoadedAssemblies(ResultBuffer rb)
     {
       System.Reflection.Assembly[] assemblies = AppDomain.CurrentDomain.GetAssemblies();
