@@ -37,7 +37,7 @@ namespace LorreZo.Tests
             using (Transaction tr = AcApp.DocumentManager.MdiActiveDocument.Database.TransactionManager.StartTransaction())
             {
                 var nod = (DBDictionary)tr.GetObject(AcApp.DocumentManager.MdiActiveDocument.Database.NamedObjectsDictionaryId, OpenMode.ForRead);
-                var setup = (DBDictionary)tr.GetObject(nod.GetAt("LorreZo_Setup"), OpenMode.ForRead);
+                var setup = (DBDictionary)tr.GetObject(nod.GetAt("RAC_DWG_Values"), OpenMode.ForRead);
                 return ((Xrecord)tr.GetObject(setup.GetAt(key), OpenMode.ForRead)).Data.AsArray().Select(v => v.Value).ToArray();
             }
         }

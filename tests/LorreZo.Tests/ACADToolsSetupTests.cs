@@ -47,7 +47,7 @@ namespace LorreZo.Tests
             using (Transaction tr = again.Database.TransactionManager.StartTransaction())
             {
                 var nod = (DBDictionary)tr.GetObject(again.Database.NamedObjectsDictionaryId, OpenMode.ForRead);
-                Assert.True(((DBDictionary)tr.GetObject(nod.GetAt("LorreZo_Setup"), OpenMode.ForRead)).Contains("HorizScale"));
+                Assert.True(((DBDictionary)tr.GetObject(nod.GetAt("RAC_DWG_Values"), OpenMode.ForRead)).Contains("HorizScale"));
             }
             Assert.Equal(20.0, AT.SMTools.GetDwg("horizscale"));
             Assert.Equal(3, AT.SMTools.GetDwg("CoorPrec", 4));

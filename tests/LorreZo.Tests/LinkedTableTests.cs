@@ -55,7 +55,7 @@ namespace LorreZo.Tests
             SMTools.SMSetDwg("HorizScale", 40.0);
             ObjectId id = SMTables.SMCreateTableStyle();
             Assert.Contains("LorreZo", SMLists.GetTableStyleNames().Cast<string>());
-            SMTools.SMSetDwg("HorizScale", 20.0);
+            VellaVo.ACADTools.SMTools.SetDwg("HorizScale", 20.0);   // the drawing setup's scale, in the same store
             Assert.Equal(id, SMTables.SMCreateTableStyle());
             Assert.Equal(new[] { 4.0, 4.0, 4.0, 6.0 }, Heights(id));   // text 0.1 x 40 on each row, margins 0.025 x 40
 

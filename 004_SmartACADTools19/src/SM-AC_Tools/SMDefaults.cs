@@ -20,7 +20,7 @@ namespace VellaVo.ACADTools
     private const string _copyright = "Sample Engineering Group";
     private const string _copyrightDate = "Copyright © 1989-2014";
     private const string _profileKeyName = "FixedProfile\\LorreZo";
-    private const string _dictionaryKeyName = "LorreZo_Setup";
+    private const string _dictionaryKeyName = "RAC_DWG_Values";
     private const string _menuGroup = "LorreZo";
      
     private static string _rootPath = "";

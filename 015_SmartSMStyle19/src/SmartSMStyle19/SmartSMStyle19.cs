@@ -20,7 +20,7 @@ namespace VellaVo.ACADTools
     }
     public static string dictioaryKeyName
     {
-      get { return SMDefaults.DictioaryKeyName; }
+      get { return "RAC_DWG_Values"; }
     }
     
     private static double DTR(double angle)
