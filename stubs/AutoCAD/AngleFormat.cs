@@ -7,7 +7,7 @@ using Autodesk.AutoCAD.DatabaseServices;
 
 namespace Autodesk.AutoCAD.Runtime
 {
-    public enum AngularUnitFormat { Current = -1, DecimalDegrees = 0, DegreesMinutesSeconds = 1, Grads = 2, Radians = 3, Surveyor = 4 }
+    public enum AngularUnitFormat { DecimalDegrees = 0, Grads = 2, Radians = 3 }
 
     public static partial class Converter
     {

@@ -37,7 +37,6 @@ namespace Autodesk.AutoCAD.ApplicationServices
 {
     public static partial class Application
     {
-        public static Version Version => Core.Application.Version;
         public static DocumentCollection DocumentManager => Core.Application.DocumentManager;
         public static object GetSystemVariable(string name) => Core.Application.GetSystemVariable(name);
         public static void SetSystemVariable(string name, object value) => Core.Application.SetSystemVariable(name, value);
@@ -56,13 +55,10 @@ namespace Autodesk.AutoCAD.ApplicationServices
             {
                 active = value;
                 HostApplicationServices.WorkingDatabase = value?.Database;
-                if (value != null) DocumentBecameCurrent?.Invoke(this, new DocumentCollectionEventArgs(value));
+                if (value != null) DocumentBecameCurrent?.Invoke(this, new DocumentCollectionEventArgs());
             }
         }
-        public Document CurrentDocument => active;
-        public int Count => documents.Count;
         public IEnumerator GetEnumerator() => documents.ToList().GetEnumerator();
-        public Document GetDocument(Database db) => documents.FirstOrDefault(d => d.Database == db);
 
         /// <summary>Opens a drawing file, makes it the active document and returns it.</summary>
         public Document Open(string fileName, bool forReadOnly)
@@ -82,24 +78,18 @@ namespace Autodesk.AutoCAD.ApplicationServices
         private Document AddDocument(Document doc)
         {
             documents.Add(doc);
-            DocumentCreated?.Invoke(this, new DocumentCollectionEventArgs(doc));
             MdiActiveDocument = doc;
-            DocumentActivated?.Invoke(this, new DocumentCollectionEventArgs(doc));
             return doc;
         }
 
         internal void Close(Document doc)
         {
             doc.RaiseBeginClose();
-            DocumentToBeDestroyed?.Invoke(this, new DocumentCollectionEventArgs(doc));
             documents.Remove(doc);
             if (active == doc) MdiActiveDocument = documents.LastOrDefault();
         }
 
-        public event DocumentCollectionEventHandler DocumentCreated;
-        public event DocumentCollectionEventHandler DocumentActivated;
         public event DocumentCollectionEventHandler DocumentBecameCurrent;
-        public event DocumentCollectionEventHandler DocumentToBeDestroyed;
     }
 
     public partial class Document
@@ -116,14 +106,11 @@ namespace Autodesk.AutoCAD.ApplicationServices
         public string Name { get; }
         public bool IsReadOnly { get; }
         public Editor Editor { get; }
-        public Hashtable UserData { get; } = new Hashtable();
         public DatabaseServices.TransactionManager TransactionManager => Database.TransactionManager;
         public string CommandInProgress { get; internal set; } = "";
-        public DocumentLock LockDocument() => new DocumentLock();
 
         internal void RaiseCommandWillStart(string name) => CommandWillStart?.Invoke(this, new CommandEventArgs(name));
         internal void RaiseCommandEnded(string name) => CommandEnded?.Invoke(this, new CommandEventArgs(name));
-        internal void RaiseCommandCancelled(string name) => CommandCancelled?.Invoke(this, new CommandEventArgs(name));
         internal void RaiseBeginClose() => BeginDocumentClose?.Invoke(this, new DocumentBeginCloseEventArgs());
 
         public event CommandEventHandler CommandWillStart;
@@ -131,8 +118,6 @@ namespace Autodesk.AutoCAD.ApplicationServices
         public event CommandEventHandler CommandCancelled;
         public event DocumentBeginCloseEventHandler BeginDocumentClose;
     }
-
-    public sealed class DocumentLock : IDisposable { public void Dispose() { } }
 
     public delegate void CommandEventHandler(object sender, CommandEventArgs e);
     public delegate void DocumentCollectionEventHandler(object sender, DocumentCollectionEventArgs e);
@@ -144,14 +129,6 @@ namespace Autodesk.AutoCAD.ApplicationServices
         public string GlobalCommandName { get; }
     }
 
-    public class DocumentCollectionEventArgs : EventArgs
-    {
-        public DocumentCollectionEventArgs(Document document) { Document = document; }
-        public Document Document { get; }
-    }
-
-    public class DocumentBeginCloseEventArgs : EventArgs
-    {
-        public void Veto() { }
-    }
+    public class DocumentCollectionEventArgs : EventArgs { }
+    public class DocumentBeginCloseEventArgs : EventArgs { }
 }

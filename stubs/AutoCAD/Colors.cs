@@ -3,7 +3,7 @@ using System;
 
 namespace Autodesk.AutoCAD.Colors
 {
-    public enum ColorMethod { ByLayer = 192, ByBlock = 193, ByColor = 194, ByAci = 195, ByPen = 196, Foreground = 197, LayerOff = 198, LayerFrozen = 199, None = 200 }
+    public enum ColorMethod { ByLayer = 192, ByBlock = 193, ByColor = 194, ByAci = 195, None = 200 }
 
     public sealed partial class Color
     {
@@ -13,12 +13,8 @@ namespace Autodesk.AutoCAD.Colors
 
         public ColorMethod ColorMethod => method;
         public short ColorIndex => index;
-        public byte Red => red;
-        public byte Green => green;
-        public byte Blue => blue;
         public bool IsByLayer => method == ColorMethod.ByLayer;
         public bool IsByBlock => method == ColorMethod.ByBlock;
-        public bool IsByAci => method == ColorMethod.ByAci;
 
         public static Color FromColorIndex(ColorMethod colorMethod, short colorIndex)
         {

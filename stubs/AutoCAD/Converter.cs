@@ -6,7 +6,7 @@ using Autodesk.AutoCAD.DatabaseServices;
 
 namespace Autodesk.AutoCAD.DatabaseServices
 {
-    public enum DistanceUnitFormat { Current = -1, Scientific = 1, Decimal = 2, Engineering = 3, Architectural = 4, Fractional = 5 }
+    public enum DistanceUnitFormat { Decimal = 2 }
 }
 
 namespace Autodesk.AutoCAD.Runtime

@@ -12,7 +12,6 @@ namespace Autodesk.AutoCAD.Geometry
         public static Point3d Origin => new Point3d(0, 0, 0);
         public double DistanceTo(Point3d p) => (p - this).Length;
         public Point3d Add(Vector3d v) => this + v;
-        public Point3d Subtract(Vector3d v) => this - v;
         public Vector3d GetAsVector() => new Vector3d(X, Y, Z);
         public Point3d TransformBy(Matrix3d m) => m * this;
         public bool IsEqualTo(Point3d p) => IsEqualTo(p, Tolerance.Global);
@@ -20,9 +19,6 @@ namespace Autodesk.AutoCAD.Geometry
         public double[] ToArray() => new[] { X, Y, Z };
         public static Vector3d operator -(Point3d a, Point3d b) => new Vector3d(a.X - b.X, a.Y - b.Y, a.Z - b.Z);
         public static Point3d operator +(Point3d a, Vector3d v) => new Point3d(a.X + v.X, a.Y + v.Y, a.Z + v.Z);
-        public static Point3d operator -(Point3d a, Vector3d v) => new Point3d(a.X - v.X, a.Y - v.Y, a.Z - v.Z);
-        public static bool operator ==(Point3d a, Point3d b) => a.Equals(b);
-        public static bool operator !=(Point3d a, Point3d b) => !a.Equals(b);
         public bool Equals(Point3d p) => X == p.X && Y == p.Y && Z == p.Z;
         public override bool Equals(object o) => o is Point3d p && Equals(p);
         public override int GetHashCode() => X.GetHashCode() ^ Y.GetHashCode() * 31 ^ Z.GetHashCode() * 17;
@@ -55,14 +51,9 @@ namespace Autodesk.AutoCAD.Geometry
         public Vector3d GetNormal() { double l = Length; return l == 0 ? this : new Vector3d(X / l, Y / l, Z / l); }
         public double DotProduct(Vector3d v) => X * v.X + Y * v.Y + Z * v.Z;
         public Vector3d CrossProduct(Vector3d v) => new Vector3d(Y * v.Z - Z * v.Y, Z * v.X - X * v.Z, X * v.Y - Y * v.X);
-        public Vector3d TransformBy(Matrix3d m) => m * this;
         public static Vector3d operator *(double s, Vector3d v) => new Vector3d(s * v.X, s * v.Y, s * v.Z);
         public static Vector3d operator *(Vector3d v, double s) => s * v;
-        public static Vector3d operator +(Vector3d a, Vector3d b) => new Vector3d(a.X + b.X, a.Y + b.Y, a.Z + b.Z);
-        public static Vector3d operator -(Vector3d a, Vector3d b) => new Vector3d(a.X - b.X, a.Y - b.Y, a.Z - b.Z);
         public static Vector3d operator -(Vector3d a) => new Vector3d(-a.X, -a.Y, -a.Z);
-        public static bool operator ==(Vector3d a, Vector3d b) => a.Equals(b);
-        public static bool operator !=(Vector3d a, Vector3d b) => !a.Equals(b);
         public bool Equals(Vector3d v) => X == v.X && Y == v.Y && Z == v.Z;
         public override bool Equals(object o) => o is Vector3d v && Equals(v);
         public override int GetHashCode() => X.GetHashCode() ^ Y.GetHashCode() * 31 ^ Z.GetHashCode() * 17;
@@ -143,8 +134,7 @@ namespace Autodesk.AutoCAD.Geometry
 
     public partial struct Tolerance
     {
-        public Tolerance(double equalVector, double equalPoint) { EqualVector = equalVector; EqualPoint = equalPoint; }
-        public double EqualVector { get; }
+        public Tolerance(double equalVector, double equalPoint) { EqualPoint = equalPoint; }
         public double EqualPoint { get; }
         public static Tolerance Global => new Tolerance(1e-12, 1e-10);
     }

@@ -6,4 +6,3 @@ namespace Autodesk.Windows { internal static class NamespacePlaceholder { } }
 namespace Autodesk.AutoCAD.BoundaryRepresentation { internal static class NamespacePlaceholder { } }
 namespace Autodesk.AutoCAD.GraphicsSystem { internal static class NamespacePlaceholder { } }
 namespace Autodesk.AutoCAD.LayerManager { internal static class NamespacePlaceholder { } }
-namespace Autodesk.AutoCAD.Windows { internal static class NamespacePlaceholder { } }

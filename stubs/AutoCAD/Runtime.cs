@@ -12,35 +12,20 @@ namespace Autodesk.AutoCAD.Runtime
     }
 
     [Flags]
-    public enum CommandFlags
-    {
-        Modal = 0, Transparent = 1, UsePickSet = 2, Redraw = 4, NoPerspective = 8, NoMultiple = 16,
-        NoTileMode = 32, NoPaperSpace = 64, NoOem = 256, Undefined = 512, InProgress = 1024, Defun = 2048,
-        NoNewStack = 65536, NoInternalLock = 131072, DocReadLock = 524288, DocExclusiveLock = 1048576,
-        Session = 2097152, Interruptible = 4194304, NoHistory = 8388608, NoUndoMarker = 16777216, NoBlockEditor = 33554432
-    }
+    public enum CommandFlags { Modal = 0 }
 
     [AttributeUsage(AttributeTargets.Method, AllowMultiple = true)]
     public sealed class CommandMethodAttribute : Attribute
     {
-        public CommandMethodAttribute(string globalName) : this(null, globalName, null, CommandFlags.Modal) { }
-        public CommandMethodAttribute(string globalName, CommandFlags flags) : this(null, globalName, null, flags) { }
-        public CommandMethodAttribute(string groupName, string globalName, CommandFlags flags) : this(groupName, globalName, null, flags) { }
+        public CommandMethodAttribute(string globalName) { GlobalName = globalName; }
         public CommandMethodAttribute(string groupName, string globalName, string localizedNameId, CommandFlags flags)
         {
-            GroupName = groupName; GlobalName = globalName; LocalizedNameId = localizedNameId; Flags = flags;
+            GlobalName = globalName; LocalizedNameId = localizedNameId;
         }
         public CommandMethodAttribute(string groupName, string globalName, string localizedNameId, CommandFlags flags,
-            Type contextMenuExtensionType, string helpFileName, string helpTopic) : this(groupName, globalName, localizedNameId, flags)
-        {
-            HelpFileName = helpFileName; HelpTopic = helpTopic;
-        }
-        public string GroupName { get; }
+            Type contextMenuExtensionType, string helpFileName, string helpTopic) : this(groupName, globalName, localizedNameId, flags) { }
         public string GlobalName { get; }
         public string LocalizedNameId { get; }
-        public CommandFlags Flags { get; }
-        public string HelpFileName { get; }
-        public string HelpTopic { get; }
     }
 
     [AttributeUsage(AttributeTargets.Method, AllowMultiple = true)]
@@ -66,22 +51,20 @@ namespace Autodesk.AutoCAD.Runtime
 
     public enum LispDataType
     {
-        None = 5000, Double = 5001, Point2d = 5002, Int16 = 5003, Angle = 5004, Text = 5005, ObjectId = 5006,
-        SelectionSet = 5007, Orientation = 5008, Point3d = 5009, Int32 = 5010, Void = 5014, ListBegin = 5016,
+        Double = 5001, Point2d = 5002, Int16 = 5003, Text = 5005, Point3d = 5009, Int32 = 5010, ListBegin = 5016,
         ListEnd = 5017, DottedPair = 5018, Nil = 5019, T_atom = 5021
     }
 
     public enum ErrorStatus
     {
-        OK = 0, NotApplicable = 3, InvalidInput = 5, KeyNotFound = 42, NullObjectId = 46, WasErased = 52,
-        NotOpenForWrite = 57, DuplicateRecordName = 69, FileNotFound = 79, InvalidKey = 126, NotInDatabase = 291
+        NotApplicable = 3, InvalidInput = 5, KeyNotFound = 42, NullObjectId = 46, WasErased = 52,
+        NotOpenForWrite = 57, DuplicateRecordName = 69, FileNotFound = 79, NotInDatabase = 291
     }
 
     public class Exception : System.Exception
     {
-        public Exception(ErrorStatus errorStatus) : base(errorStatus.ToString()) { ErrorStatus = errorStatus; }
-        public Exception(ErrorStatus errorStatus, string message) : base(message) { ErrorStatus = errorStatus; }
-        public ErrorStatus ErrorStatus { get; }
+        public Exception(ErrorStatus errorStatus) : base(errorStatus.ToString()) { }
+        public Exception(ErrorStatus errorStatus, string message) : base(message) { }
     }
 
     public static class SystemObjects
@@ -111,7 +94,6 @@ namespace Autodesk.AutoCAD.Runtime
         private readonly Type type;
         private RXClass(Type type) { this.type = type; }
         public string Name => "AcDb" + type.Name;
-        public bool IsDerivedFrom(RXClass other) => other.type.IsAssignableFrom(type);
         public static RXClass GetClass(Type type)
         {
             lock (classes)

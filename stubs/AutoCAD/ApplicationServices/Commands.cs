@@ -1,5 +1,5 @@
 // Stand-in for AutoCAD's Application.ShowModalDialog (the plug-in's form opens as a modal window) and the document's
-// CommandFailed event, raised when a command stops on an error.
+// CommandFailed event, which the plug-in's command reactor listens to.
 using System.Windows.Forms;
 
 namespace Autodesk.AutoCAD.ApplicationServices
@@ -11,7 +11,6 @@ namespace Autodesk.AutoCAD.ApplicationServices
 
     public partial class Document
     {
-        internal void RaiseCommandFailed(string name) => CommandFailed?.Invoke(this, new CommandEventArgs(name));
         public event CommandEventHandler CommandFailed;
     }
 }

@@ -29,7 +29,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
             AssertWriteEnabled();
             tag = d.tag; textString = d.textString; position = d.position; alignmentPoint = d.alignmentPoint;
             rotation = d.rotation; height = d.height; oblique = d.oblique; justify = d.justify; textStyle = d.textStyle;
-            layer = d.layer; color = d.color; linetype = d.linetype;
+            layer = d.layer; color = d.color;
             TransformBy(blockTransform);
         }
 

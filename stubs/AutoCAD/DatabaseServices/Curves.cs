@@ -386,7 +386,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
                 Curve c = s.IsArc
                     ? new Arc(s.Center, s.Radius, s.Sweep > 0 ? s.Start : s.Start + s.Sweep, s.Sweep > 0 ? s.Start + s.Sweep : s.Start)
                     : (Curve)new Line(s.A, s.B);
-                c.layer = layer; c.color = color; c.linetype = linetype;
+                c.layer = layer; c.color = color;
                 entitySet.Add(c);
             }
         }
@@ -441,7 +441,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public override void TransformBy(Matrix3d m) { AssertWriteEnabled(); points = points.Select(p => m * p).ToList(); }
         public override void Explode(DBObjectCollection entitySet)
         {
-            foreach (Segment s in Segments()) entitySet.Add(new Line(s.A, s.B) { layer = layer, color = color, linetype = linetype });
+            foreach (Segment s in Segments()) entitySet.Add(new Line(s.A, s.B) { layer = layer, color = color });
         }
     }
 

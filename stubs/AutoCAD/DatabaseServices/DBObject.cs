@@ -21,12 +21,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public ObjectId ObjectId => db == null ? ObjectId.Null : new ObjectId(db, handle);
         public Handle Handle => new Handle(handle);
         public ObjectId OwnerId => ownerId;
-        public Database Database => db;
         public bool IsErased => erased;
-        public bool IsNewObject => db == null;
         public bool IsWriteEnabled => db == null || openMode == OpenMode.ForWrite;
-        public bool IsReadEnabled => true;
-        public bool IsDisposed => false;
 
         /// <summary>Throws as AutoCAD does when a resident object is changed without being opened for write.</summary>
         protected internal void AssertWriteEnabled()
@@ -47,8 +43,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
             db.TransactionManager.TopTransaction?.Snapshot(this);
             openMode = OpenMode.ForWrite;
         }
-
-        public void DowngradeOpen() { if (db != null) openMode = OpenMode.ForRead; }
 
         public void Erase() => Erase(true);
 
@@ -75,12 +69,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
                 }
                 xdata = apps.Count == 0 ? null : new ResultBuffer(apps.Values.SelectMany(v => v).ToArray());
             }
-        }
-
-        public ResultBuffer GetXDataForApplication(string appName)
-        {
-            var apps = SplitXData(xdata);
-            return apps.TryGetValue(appName, out List<TypedValue> data) ? new ResultBuffer(data.ToArray()) : null;
         }
 
         private static Dictionary<string, List<TypedValue>> SplitXData(ResultBuffer rb)
@@ -120,7 +108,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
     public abstract partial class Entity : DBObject
     {
         internal string layer = "0";
-        internal string linetype = "ByLayer";
         internal Color color = Color.FromColorIndex(ColorMethod.ByLayer, 256);
         internal bool visible = true;
 
@@ -138,17 +125,9 @@ namespace Autodesk.AutoCAD.DatabaseServices
             get => db == null ? ObjectId.Null : db.LayerTable()[layer];
             set => Layer = ((SymbolTableRecord)value.Target).Name;
         }
-        public string Linetype { get => linetype; set => Set(ref linetype, value); }
-        public ObjectId LinetypeId
-        {
-            get => db == null ? ObjectId.Null : db.LinetypeTable()[linetype];
-            set => Linetype = ((SymbolTableRecord)value.Target).Name;
-        }
         public Color Color { get => color; set => Set(ref color, value); }
         public int ColorIndex { get => color.ColorIndex; set => Color = Color.FromColorIndex(ColorMethod.ByAci, (short)value); }
-        public bool Visible { get => visible; set => Set(ref visible, value); }
-        public ObjectId BlockId => ownerId;
-        public string BlockName => ownerId.IsValid ? ((SymbolTableRecord)ownerId.Target).Name : "";
+        public bool Visible => visible;
 
         public void SetDatabaseDefaults() => SetDatabaseDefaults(db ?? HostApplicationServices.WorkingDatabase);
         public void SetDatabaseDefaults(Database database)
@@ -166,9 +145,5 @@ namespace Autodesk.AutoCAD.DatabaseServices
             copy.TransformBy(transform);
             return copy;
         }
-
-        public void Highlight() { }
-        public void Unhighlight() { }
-        public void Draw() { }
     }
 }

@@ -32,7 +32,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         public TransactionManager TransactionManager => transactionManager;
         public string Filename { get; internal set; } = "";
-        public string OriginalFileName => Filename;
 
         public ObjectId BlockTableId => roots["BlockTable"];
         public ObjectId LayerTableId => roots["LayerTable"];
@@ -40,9 +39,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public ObjectId LinetypeTableId => roots["LinetypeTable"];
         public ObjectId RegAppTableId => roots["RegAppTable"];
         public ObjectId DimStyleTableId => roots["DimStyleTable"];
-        public ObjectId UcsTableId => roots["UcsTable"];
-        public ObjectId ViewTableId => roots["ViewTable"];
-        public ObjectId ViewportTableId => roots["ViewportTable"];
         public ObjectId NamedObjectsDictionaryId => roots["NamedObjectsDictionary"];
         public ObjectId GroupDictionaryId => NamedDictionary("ACAD_GROUP");
         public ObjectId CurrentSpaceId => BlockTable()[(short)GetVariable("TILEMODE") == 1 ? BlockTableRecord.ModelSpace : BlockTableRecord.PaperSpace];

@@ -14,13 +14,10 @@ namespace Autodesk.AutoCAD.DatabaseServices
     {
         internal List<ObjectId> records = new List<ObjectId>();
 
-        public bool IncludingErased => false;
-
         private IEnumerable<SymbolTableRecord> Live =>
             records.Select(id => (SymbolTableRecord)id.Target).Where(r => !r.erased);
 
         public bool Has(string key) => Live.Any(r => string.Equals(r.name, key, StringComparison.OrdinalIgnoreCase));
-        public bool Has(ObjectId id) => records.Contains(id) && !id.IsErased;
 
         public ObjectId this[string key]
         {
@@ -58,8 +55,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
                 Set(ref name, value);
             }
         }
-        public bool IsDependent => name.Contains("|");
-        public bool IsResolved => true;
     }
 
     public sealed partial class BlockTable : SymbolTable { }
@@ -79,9 +74,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
         internal List<ObjectId> entities = new List<ObjectId>();
         internal Point3d origin;
 
-        public Point3d Origin { get => origin; set => Set(ref origin, value); }
+        public Point3d Origin => origin;
         public bool IsLayout => name.StartsWith("*Model_Space", StringComparison.OrdinalIgnoreCase) || name.StartsWith("*Paper_Space", StringComparison.OrdinalIgnoreCase);
-        public bool IsAnonymous => name.StartsWith("*") && !IsLayout;
 
         public ObjectId AppendEntity(Entity entity)
         {
@@ -98,7 +92,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
     {
         internal Color color = Color.FromColorIndex(ColorMethod.ByAci, 7);
         internal string linetype = "Continuous";
-        internal bool isOff, isFrozen, isLocked, isPlottable = true;
+        internal bool isOff, isFrozen, isPlottable = true;
         internal string description = "";
 
         public Color Color { get => color; set => Set(ref color, value); }
@@ -109,18 +103,16 @@ namespace Autodesk.AutoCAD.DatabaseServices
         }
         public bool IsOff { get => isOff; set => Set(ref isOff, value); }
         public bool IsFrozen { get => isFrozen; set => Set(ref isFrozen, value); }
-        public bool IsLocked { get => isLocked; set => Set(ref isLocked, value); }
         public bool IsPlottable { get => isPlottable; set => Set(ref isPlottable, value); }
         public string Description { get => description; set => Set(ref description, value); }
     }
 
     public sealed partial class TextStyleTableRecord : SymbolTableRecord
     {
-        internal string fileName = "", bigFontFileName = "";
+        internal string fileName = "";
         internal double textSize, xScale = 1, obliquingAngle;
 
         public string FileName { get => fileName; set => Set(ref fileName, value); }
-        public string BigFontFileName { get => bigFontFileName; set => Set(ref bigFontFileName, value); }
         public double TextSize { get => textSize; set => Set(ref textSize, value); }
         public double XScale { get => xScale; set => Set(ref xScale, value); }
         public double ObliquingAngle { get => obliquingAngle; set => Set(ref obliquingAngle, value); }
@@ -134,13 +126,9 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
     public sealed partial class RegAppTableRecord : SymbolTableRecord { }
     public sealed partial class DimStyleTableRecord : SymbolTableRecord { }
-    public sealed partial class UcsTableRecord : SymbolTableRecord { }
-    public sealed partial class ViewTableRecord : SymbolTableRecord { }
-    public sealed partial class ViewportTableRecord : SymbolTableRecord { }
 
     public static partial class SymbolUtilityServices
     {
         public static ObjectId GetBlockModelSpaceId(Database db) => db.BlockTable()[BlockTableRecord.ModelSpace];
-        public static ObjectId GetBlockPaperSpaceId(Database db) => db.BlockTable()[BlockTableRecord.PaperSpace];
     }
 }
