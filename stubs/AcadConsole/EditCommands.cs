@@ -1,7 +1,7 @@
-// AutoCAD's own edit commands MOVE, COPY and ERASE at the command line: the objects are picked by handle (with the
-// other members of their groups, as PICKSTYLE selects them), a displacement is given as a base point and a second
-// point. COPY makes one copy of each object (as with COPYMODE 1) in the object's own space, with its attributes;
-// a group whose members are all copied is copied as an unnamed group of the copies.
+// Stand-in for AutoCAD's own edit commands MOVE, COPY and ERASE at the command line: the objects are picked by
+// handle (with the other members of their groups, as PICKSTYLE selects them), a displacement is given as a base
+// point and a second point. COPY makes one copy of each object (as with COPYMODE 1) in the object's own space,
+// with its attributes; a group whose members are all copied is copied as an unnamed group of the copies.
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,6 +1,6 @@
 // Stand-in for AutoCAD's Autodesk.AutoCAD.EditorInput: the editor writes to the command line and takes
-// each prompt's answer from the next line the user types: an entity by its handle (optionally followed by
-// the picked point), a point as x,y[,z], a number, a keyword, an empty line for Enter, ^C to cancel.
+// each prompt's answer from the next line the user types: an entity by its handle, a point as x,y[,z], a
+// number, a keyword, an empty line for Enter, ^C to cancel.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -14,13 +14,12 @@ using Host = Autodesk.AutoCAD.ApplicationServices.Core.Application;
 
 namespace Autodesk.AutoCAD.EditorInput
 {
-    public enum PromptStatus { Cancel = -5002, None = 5000, Error = -5001, Keyword = -5005, OK = 5100, Modeless = 5027, Other = 5028 }
+    public enum PromptStatus { Cancel = -5002, None = 5000, Error = -5001, Keyword = -5005, OK = 5100 }
 
     public partial class Editor
     {
         private readonly Document document;
         internal Editor(Document document) { this.document = document; }
-        public Document Document => document;
 
         public void WriteMessage(string message, params object[] parameter) =>
             Host.Out.Write(parameter == null || parameter.Length == 0 ? message : string.Format(message, parameter));
@@ -48,18 +47,16 @@ namespace Autodesk.AutoCAD.EditorInput
             return null;
         }
 
-        public PromptEntityResult GetEntity(string message) => GetEntity(new PromptEntityOptions(message));
         public PromptEntityResult GetEntity(PromptEntityOptions options)
         {
             while (true)
             {
                 string a = Ask(options.FullMessage);
                 PromptResult c = Common(options, a, false);
-                if (c != null) return new PromptEntityResult(c.Status, c.StringResult, ObjectId.Null, Point3d.Origin);
-                if (a.Length == 0) return new PromptEntityResult(PromptStatus.Error, "", ObjectId.Null, Point3d.Origin);
-                string[] parts = a.Split(new[] { ' ' }, 2, StringSplitOptions.RemoveEmptyEntries);
+                if (c != null) return new PromptEntityResult(c.Status, c.StringResult, ObjectId.Null);
+                if (a.Length == 0) return new PromptEntityResult(PromptStatus.Error, "", ObjectId.Null);
                 Database db = document.Database;
-                if (long.TryParse(parts[0], NumberStyles.HexNumber, CultureInfo.InvariantCulture, out long h)
+                if (long.TryParse(a, NumberStyles.HexNumber, CultureInfo.InvariantCulture, out long h)
                     && db.TryGetObjectId(new Handle(h), out ObjectId id) && !id.IsErased && id.Target is Entity)
                 {
                     if (options.allowed.Count > 0 && !options.allowed.Any(t => t.Key.IsInstanceOfType(id.Target) && (t.Value || t.Key == id.Target.GetType())))
@@ -67,8 +64,7 @@ namespace Autodesk.AutoCAD.EditorInput
                         WriteMessage(options.RejectMessage ?? "\nInvalid selection.");
                         continue;
                     }
-                    Point3d picked = parts.Length > 1 && TryPoint(parts[1], out Point3d p) ? p : Point3d.Origin;
-                    return new PromptEntityResult(PromptStatus.OK, "", id, picked);
+                    return new PromptEntityResult(PromptStatus.OK, "", id);
                 }
                 WriteMessage("\n*Invalid selection*");
             }
@@ -87,12 +83,6 @@ namespace Autodesk.AutoCAD.EditorInput
             }
         }
 
-        public PromptResult GetKeywords(string message, params string[] globalKeywords)
-        {
-            var o = new PromptKeywordOptions(message);
-            foreach (string k in globalKeywords) o.Keywords.Add(k);
-            return GetKeywords(o);
-        }
         public PromptResult GetKeywords(PromptKeywordOptions options)
         {
             while (true)
@@ -103,29 +93,10 @@ namespace Autodesk.AutoCAD.EditorInput
             }
         }
 
-        public PromptResult GetString(string message) => GetString(new PromptStringOptions(message));
-        public PromptResult GetString(PromptStringOptions options)
-        {
-            string a = Ask(options.FullMessage);
-            if (a == null || a == "^C") return new PromptResult(PromptStatus.Cancel, "");
-            if (a.Length == 0 && options.UseDefaultValue) return new PromptResult(PromptStatus.OK, options.DefaultValue);
-            if (!options.AllowSpaces && a.Contains(" ")) a = a.Substring(0, a.IndexOf(' '));
-            return new PromptResult(PromptStatus.OK, a);
-        }
-
-        public PromptDoubleResult GetDouble(string message) => GetDouble(new PromptDoubleOptions(message));
         public PromptDoubleResult GetDouble(PromptDoubleOptions options) => GetNumber(options, options.DefaultValue, options.UseDefaultValue);
-        public PromptDoubleResult GetDistance(string message) => GetDistance(new PromptDistanceOptions(message));
         public PromptDoubleResult GetDistance(PromptDistanceOptions options) => GetNumber(options, options.DefaultValue, options.UseDefaultValue);
 
-        public PromptIntegerResult GetInteger(string message) => GetInteger(new PromptIntegerOptions(message));
-        public PromptIntegerResult GetInteger(PromptIntegerOptions options)
-        {
-            PromptDoubleResult r = GetNumber(options, options.DefaultValue, options.UseDefaultValue, true);
-            return new PromptIntegerResult(r.Status, r.StringResult, (int)r.Value);
-        }
-
-        private PromptDoubleResult GetNumber(PromptNumericalOptions options, double defaultValue, bool useDefault, bool integer = false)
+        private PromptDoubleResult GetNumber(PromptNumericalOptions options, double defaultValue, bool useDefault)
         {
             while (true)
             {
@@ -133,13 +104,13 @@ namespace Autodesk.AutoCAD.EditorInput
                 if (a != null && a.Length == 0 && useDefault) return new PromptDoubleResult(PromptStatus.OK, "", defaultValue);
                 PromptResult c = Common(options, a, false);
                 if (c != null) return new PromptDoubleResult(c.Status, c.StringResult, 0);
-                if (a.Length > 0 && double.TryParse(a, NumberStyles.Float, CultureInfo.InvariantCulture, out double v) && (!integer || v == Math.Floor(v)))
+                if (a.Length > 0 && double.TryParse(a, NumberStyles.Float, CultureInfo.InvariantCulture, out double v))
                 {
                     if (!options.AllowNegative && v < 0) WriteMessage("\nValue must be positive.");
                     else if (!options.AllowZero && v == 0) WriteMessage("\nValue must be nonzero.");
                     else return new PromptDoubleResult(PromptStatus.OK, "", v);
                 }
-                else WriteMessage(integer ? "\nRequires an integer value." : "\nRequires numeric value.");
+                else WriteMessage("\nRequires numeric value.");
             }
         }
 
@@ -156,7 +127,6 @@ namespace Autodesk.AutoCAD.EditorInput
         }
 
         public void Regen() { }
-        public void UpdateScreen() { }
     }
 
     public partial class PromptResult
@@ -168,9 +138,8 @@ namespace Autodesk.AutoCAD.EditorInput
 
     public sealed class PromptEntityResult : PromptResult
     {
-        internal PromptEntityResult(PromptStatus s, string text, ObjectId id, Point3d picked) : base(s, text) { ObjectId = id; PickedPoint = picked; }
+        internal PromptEntityResult(PromptStatus s, string text, ObjectId id) : base(s, text) { ObjectId = id; }
         public ObjectId ObjectId { get; }
-        public Point3d PickedPoint { get; }
     }
 
     public sealed class PromptPointResult : PromptResult
@@ -185,47 +154,33 @@ namespace Autodesk.AutoCAD.EditorInput
         public double Value { get; }
     }
 
-    public sealed class PromptIntegerResult : PromptResult
-    {
-        internal PromptIntegerResult(PromptStatus s, string text, int value) : base(s, text) { Value = value; }
-        public int Value { get; }
-    }
-
     public sealed class Keyword
     {
         internal Keyword(string global, string local, string display) { GlobalName = global; LocalName = local; DisplayName = display; }
         public string GlobalName { get; }
         public string LocalName { get; }
         public string DisplayName { get; }
-        public bool Visible { get; set; } = true;
-        public bool Enabled { get; set; } = true;
     }
 
     public sealed class KeywordCollection : IEnumerable
     {
         private readonly List<Keyword> keywords = new List<Keyword>();
-        public int Count => keywords.Count;
-        public Keyword this[int index] => keywords[index];
         public string Default { get; set; }
         public void Add(string globalName) => Add(globalName, globalName, globalName);
         public void Add(string globalName, string localName) => Add(globalName, localName, localName);
         public void Add(string globalName, string localName, string displayName) => keywords.Add(new Keyword(globalName, localName, displayName));
-        public void Add(string globalName, string localName, string displayName, bool visible, bool enabled) =>
-            keywords.Add(new Keyword(globalName, localName, displayName) { Visible = visible, Enabled = enabled });
-        public void Clear() => keywords.Clear();
         public IEnumerator GetEnumerator() => keywords.GetEnumerator();
 
         public string GetDisplayString(bool showNoDefault) =>
-            keywords.Count == 0 ? "" : " [" + string.Join("/", keywords.Where(k => k.Visible).Select(k => k.DisplayName)) + "]";
+            keywords.Count == 0 ? "" : " [" + string.Join("/", keywords.Select(k => k.DisplayName)) + "]";
 
         /// <summary>The keyword the answer names: its whole name, its capital letters, or a prefix only it has.</summary>
         internal string Match(string answer)
         {
-            var live = keywords.Where(k => k.Enabled).ToList();
-            Keyword k0 = live.FirstOrDefault(k => string.Equals(k.LocalName, answer, StringComparison.OrdinalIgnoreCase) || string.Equals(k.GlobalName, answer, StringComparison.OrdinalIgnoreCase))
-                ?? live.FirstOrDefault(k => { string caps = new string(k.LocalName.Where(char.IsUpper).ToArray()); return caps.Length > 0 && string.Equals(caps, answer, StringComparison.OrdinalIgnoreCase); });
+            Keyword k0 = keywords.FirstOrDefault(k => string.Equals(k.LocalName, answer, StringComparison.OrdinalIgnoreCase) || string.Equals(k.GlobalName, answer, StringComparison.OrdinalIgnoreCase))
+                ?? keywords.FirstOrDefault(k => { string caps = new string(k.LocalName.Where(char.IsUpper).ToArray()); return caps.Length > 0 && string.Equals(caps, answer, StringComparison.OrdinalIgnoreCase); });
             if (k0 != null) return k0.GlobalName;
-            var prefixed = live.Where(k => k.LocalName.StartsWith(answer, StringComparison.OrdinalIgnoreCase)).ToList();
+            var prefixed = keywords.Where(k => k.LocalName.StartsWith(answer, StringComparison.OrdinalIgnoreCase)).ToList();
             return prefixed.Count == 1 ? prefixed[0].GlobalName : null;
         }
     }
@@ -237,7 +192,6 @@ namespace Autodesk.AutoCAD.EditorInput
         public KeywordCollection Keywords { get; } = new KeywordCollection();
         public bool AppendKeywordsToMessage { get; set; } = true;
         public bool AllowNone { get; set; }
-        public bool AllowArbitraryInput { get; set; }
 
         public void SetMessageAndKeywords(string messageAndKeywords, string globalKeywords)
         {
@@ -270,34 +224,19 @@ namespace Autodesk.AutoCAD.EditorInput
         internal readonly List<KeyValuePair<Type, bool>> allowed = new List<KeyValuePair<Type, bool>>();
         public PromptEntityOptions(string message) : base(message) { }
         public string RejectMessage { get; private set; }
-        public bool AllowObjectOnLockedLayer { get; set; }
         public void SetRejectMessage(string message) => RejectMessage = message;
         public void AddAllowedClass(Type type, bool exactMatch) => allowed.Add(new KeyValuePair<Type, bool>(type, !exactMatch));
-        public void RemoveAllowedClass(Type type) => allowed.RemoveAll(k => k.Key == type);
     }
 
     public sealed class PromptPointOptions : PromptOptions
     {
         public PromptPointOptions(string message) : base(message) { }
-        public PromptPointOptions(string messageAndKeywords, string globalKeywords) : base(messageAndKeywords) { SetMessageAndKeywords(messageAndKeywords, globalKeywords); }
-        public Point3d BasePoint { get; set; }
-        public bool UseBasePoint { get; set; }
-        public bool UseDashedLine { get; set; }
     }
 
     public sealed class PromptKeywordOptions : PromptOptions
     {
         public PromptKeywordOptions(string message) : base(message) { }
         public PromptKeywordOptions(string messageAndKeywords, string globalKeywords) : base(messageAndKeywords) { SetMessageAndKeywords(messageAndKeywords, globalKeywords); }
-    }
-
-    public sealed class PromptStringOptions : PromptOptions
-    {
-        public PromptStringOptions(string message) : base(message) { }
-        public bool AllowSpaces { get; set; }
-        public string DefaultValue { get; set; } = "";
-        public bool UseDefaultValue { get; set; }
-        protected override string DefaultText => UseDefaultValue ? DefaultValue : null;
     }
 
     public abstract class PromptNumericalOptions : PromptOptions
@@ -321,16 +260,6 @@ namespace Autodesk.AutoCAD.EditorInput
         public double DefaultValue { get; set; }
         public Point3d BasePoint { get; set; }
         public bool UseBasePoint { get; set; }
-        public bool Only2d { get; set; }
-        protected override string DefaultText => UseDefaultValue ? DefaultValue.ToString(CultureInfo.InvariantCulture) : null;
-    }
-
-    public sealed class PromptIntegerOptions : PromptNumericalOptions
-    {
-        public PromptIntegerOptions(string message) : base(message) { }
-        public int DefaultValue { get; set; }
-        public int LowerLimit { get; set; } = int.MinValue;
-        public int UpperLimit { get; set; } = int.MaxValue;
         protected override string DefaultText => UseDefaultValue ? DefaultValue.ToString(CultureInfo.InvariantCulture) : null;
     }
 }

@@ -70,7 +70,7 @@ namespace Autodesk.Civil.Roadway.DatabaseServices
         private readonly string[] codes;
         internal BaselineFeatureLines(string[] codes) { this.codes = codes; }
         public string[] CodeNames() => codes;
-        public FeatureLineCollectionMap FeatureLineCollectionMap => new FeatureLineCollectionMap(codes.Select(c => new FeatureLineCollection(c)).ToList());
+        public FeatureLineCollectionMap FeatureLineCollectionMap => new FeatureLineCollectionMap(codes.Select(c => new FeatureLineCollection()).ToList());
     }
 
     /// <summary>The feature lines of a baseline's offset baselines; the drawing keeps no offset baselines.</summary>
@@ -91,8 +91,7 @@ namespace Autodesk.Civil.Roadway.DatabaseServices
 
     public partial class FeatureLineCollection
     {
-        internal FeatureLineCollection(string codeName) { CodeName = codeName; }
-        public string CodeName { get; }
+        internal FeatureLineCollection() { }
     }
 
     public partial class BaselineRegion
@@ -160,7 +159,6 @@ namespace Autodesk.Civil.Roadway.DatabaseServices
     public partial class CalculatedPointCollection : IEnumerable
     {
         internal List<CalculatedPoint> items = new List<CalculatedPoint>();
-        public int Count => items.Count;
         public CalculatedPoint this[int index] => items[index];
         public IEnumerator GetEnumerator() => items.GetEnumerator();
     }

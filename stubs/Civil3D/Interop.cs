@@ -3,7 +3,7 @@
 // (Autodesk.AECC.Interop.Land: its surfaces and surface styles); and the Survey application
 // (Autodesk.AECC.Interop.UiSurvey), which AutoCAD's GetInterfaceObject starts by its ProgID, with the survey
 // projects kept in the drawing (Autodesk.AECC.Interop.Survey): their networks, and the control and non-control
-// points of each network. A project is open only in the session that opened it.
+// points of each network. A project is open only while the command line that opened it runs.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -47,8 +47,6 @@ namespace Autodesk.AECC.Interop.UiLand
 
 namespace Autodesk.AECC.Interop.Land
 {
-    public enum AeccSurfaceType { aeccTinSurface, aeccTinVolumeSurface }
-
     public interface IAeccDatabase
     {
         IEnumerable<AeccSurface> Surfaces { get; }
@@ -68,7 +66,6 @@ namespace Autodesk.AECC.Interop.Land
         private readonly Surface surface;
         internal AeccSurface(Surface surface) { this.surface = surface; }
         public string Name => surface.Name;
-        public AeccSurfaceType Type => surface.IsVolumeSurface ? AeccSurfaceType.aeccTinVolumeSurface : AeccSurfaceType.aeccTinSurface;
     }
 
     public class AeccSurfaceStyle

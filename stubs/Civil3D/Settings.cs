@@ -9,12 +9,12 @@ using Autodesk.Civil.Settings;
 
 namespace Autodesk.Civil
 {
-    public enum ObjectLayerModifierType { None = 0, Prefix = 1, Suffix = 2 }
+    public enum ObjectLayerModifierType { None = 0, Suffix = 2 }
 }
 
 namespace Autodesk.Civil.Settings
 {
-    public enum SettingsObjectLayerType { Pipe = 0, Structure = 1 }
+    public enum SettingsObjectLayerType { Pipe = 0 }
 
     public sealed class SettingsRoot
     {

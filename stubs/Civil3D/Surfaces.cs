@@ -86,7 +86,6 @@ namespace Autodesk.Civil.Land.DatabaseServices
     {
         private readonly Surface surface;
         internal SurfaceDefinitionBoundaries(Surface surface) { this.surface = surface; }
-        public int Count => surface.boundaries.Count;
         public SurfaceBoundary this[int index] => surface.boundaries[index];
         public IEnumerator GetEnumerator() => surface.boundaries.GetEnumerator();
 
@@ -164,7 +163,7 @@ namespace Autodesk.Civil.Land.DatabaseServices.Styles
     {
         internal string name = "";
         internal Dictionary<SurfaceDisplayStyleType, DisplayStyle> plan = new Dictionary<SurfaceDisplayStyleType, DisplayStyle>();
-        public string Name { get => name; set => Set(ref name, value); }
+        public string Name => name;
         public ContourStyle ContourStyle { get; private set; } = new ContourStyle();
 
         public DisplayStyle GetDisplayStylePlan(SurfaceDisplayStyleType type)

@@ -12,7 +12,7 @@ using ClosedXML.Excel;
 
 namespace Microsoft.Office.Interop.Excel
 {
-    public enum XlReferenceStyle { xlR1C1 = -4150, xlA1 = 1 }
+    public enum XlReferenceStyle { xlA1 = 1 }
 
     public interface Application
     {
@@ -25,7 +25,7 @@ namespace Microsoft.Office.Interop.Excel
         void Quit();
     }
 
-    /// <summary>A new Excel session, with no workbook open.</summary>
+    /// <summary>A newly started Excel, with no workbook open.</summary>
     public class ApplicationClass : Application
     {
         public bool Visible { get; set; }

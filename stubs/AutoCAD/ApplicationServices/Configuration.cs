@@ -1,5 +1,5 @@
 // Stand-in for AutoCAD's user configuration (UserConfigurationManager): the sections and properties AutoCAD
-// keeps in the user's registry profile, kept here for the session of the command line.
+// keeps in the user's registry profile, kept here while the command line runs.
 using System;
 using System.Collections.Generic;
 

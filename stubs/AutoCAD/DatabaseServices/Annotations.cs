@@ -5,7 +5,7 @@ using Autodesk.AutoCAD.Geometry;
 
 namespace Autodesk.AutoCAD.DatabaseServices
 {
-    public enum ContentType { NoneContent = 0, BlockContent = 1, MTextContent = 2, ToleranceContent = 3 }
+    public enum ContentType { BlockContent = 1, MTextContent = 2 }
 
     public partial class MLeader : Entity
     {
@@ -14,10 +14,10 @@ namespace Autodesk.AutoCAD.DatabaseServices
         internal ObjectId blockContentId;
         internal Dictionary<string, string> attributes = new Dictionary<string, string>();
 
-        public ContentType ContentType { get => contentType; set => Set(ref contentType, value); }
+        public ContentType ContentType => contentType;
         /// <summary>A copy of the text; setting it replaces the leader's text.</summary>
         public MText MText { get => (MText)mText.Clone(); set => Set(ref mText, (MText)value.Clone()); }
-        public ObjectId BlockContentId { get => blockContentId; set => Set(ref blockContentId, value); }
+        public ObjectId BlockContentId => blockContentId;
 
         /// <summary>The leader's attribute of the block content's attribute definition: the definition's text unless set.</summary>
         public AttributeReference GetBlockAttribute(ObjectId attdefId)
@@ -28,7 +28,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
             if (attributes.TryGetValue(attdefId.Handle.ToString(), out string text)) att.textString = text;
             return att;
         }
-        public void SetBlockAttribute(ObjectId attdefId, AttributeReference att) { AssertWriteEnabled(); attributes[attdefId.Handle.ToString()] = att.TextString; }
         internal override IEnumerable<Point3d> ExtentPoints() => mText.ExtentPoints();
     }
 
@@ -39,14 +38,14 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         public abstract double Measurement { get; }
         public string DimensionText { get => dimensionText; set => Set(ref dimensionText, value); }
-        public string Dimpost { get => dimpost; set => Set(ref dimpost, value); }
-        public string Prefix { get => prefix; set => Set(ref prefix, value); }
+        public string Dimpost => dimpost;
+        public string Prefix => prefix;
         public string Suffix { get => suffix; set => Set(ref suffix, value); }
         public int Dimtfill { get => dimtfill; set => Set(ref dimtfill, value); }
         public int Dimdec { get => dimdec; set => Set(ref dimdec, value); }
-        public int Dimzin { get => dimzin; set => Set(ref dimzin, value); }
-        public int Dimaunit { get => dimaunit; set => Set(ref dimaunit, value); }
-        public int Dimadec { get => dimadec; set => Set(ref dimadec, value); }
+        public int Dimzin => dimzin;
+        public int Dimaunit => dimaunit;
+        public int Dimadec => dimadec;
     }
 
     public partial class AlignedDimension : Dimension

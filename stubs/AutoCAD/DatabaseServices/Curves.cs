@@ -10,9 +10,9 @@ using Autodesk.AutoCAD.Runtime;
 
 namespace Autodesk.AutoCAD.DatabaseServices
 {
-    public enum LineWeight { ByLineWeightDefault = -3, ByBlock = -2, ByLayer = -1, LineWeight000 = 0, LineWeight025 = 25, LineWeight050 = 50 }
-    public enum Poly2dType { SimplePoly = 0, FitCurvePoly = 1, QuadSplinePoly = 2, CubicSplinePoly = 3 }
-    public enum Poly3dType { SimplePoly = 0, QuadSplinePoly = 1, CubicSplinePoly = 2 }
+    public enum LineWeight { ByBlock = -2, ByLayer = -1 }
+    public enum Poly2dType { SimplePoly = 0 }
+    public enum Poly3dType { SimplePoly = 0 }
 
 }
 
@@ -28,7 +28,6 @@ namespace Autodesk.AutoCAD.Geometry
         public Point3d this[int i] { get => points[i]; set => points[i] = value; }
         public int Add(Point3d p) { points.Add(p); return points.Count - 1; }
         public void Clear() => points.Clear();
-        public bool Contains(Point3d p) => points.Contains(p);
         public IEnumerator GetEnumerator() => points.GetEnumerator();
     }
 
@@ -38,7 +37,7 @@ namespace Autodesk.AutoCAD.Geometry
         public Point2dCollection() { }
         public Point2dCollection(int capacity) { points.Capacity = capacity; }
         public int Count => points.Count;
-        public Point2d this[int i] { get => points[i]; set => points[i] = value; }
+        public Point2d this[int i] => points[i];
         public int Add(Point2d p) { points.Add(p); return points.Count - 1; }
         public IEnumerator GetEnumerator() => points.GetEnumerator();
     }
@@ -47,7 +46,7 @@ namespace Autodesk.AutoCAD.Geometry
     {
         private readonly List<double> values = new List<double>();
         public int Count => values.Count;
-        public double this[int i] { get => values[i]; set => values[i] = value; }
+        public double this[int i] => values[i];
         public int Add(double v) { values.Add(v); return values.Count - 1; }
         public IEnumerator GetEnumerator() => values.GetEnumerator();
     }
@@ -59,10 +58,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
     public partial class DBObjectCollection : IEnumerable, IDisposable
     {
         private readonly List<DBObject> objects = new List<DBObject>();
-        public int Count => objects.Count;
-        public DBObject this[int i] => objects[i];
         public int Add(DBObject o) { objects.Add(o); return objects.Count - 1; }
-        public void Remove(DBObject o) => objects.Remove(o);
         public IEnumerator GetEnumerator() => objects.GetEnumerator();
         public void Dispose() { }
     }
@@ -79,7 +75,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
                                        new Point3d(Math.Max(MaxPoint.X, p.X), Math.Max(MaxPoint.Y, p.Y), Math.Max(MaxPoint.Z, p.Z)))
                        : new Extents3d(p, p);
         }
-        public void AddExtents(Extents3d e) { AddPoint(e.MinPoint); AddPoint(e.MaxPoint); }
     }
 
     public partial struct Scale3d
@@ -285,8 +280,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public Line(Point3d pointer1, Point3d pointer2) { startPoint = pointer1; endPoint = pointer2; }
         public override Point3d StartPoint { get => startPoint; set => Set(ref startPoint, value); }
         public override Point3d EndPoint { get => endPoint; set => Set(ref endPoint, value); }
-        public double Angle { get { double a = Math.Atan2(endPoint.Y - startPoint.Y, endPoint.X - startPoint.X); return a < 0 ? a + 2 * Math.PI : a; } }
-        public Vector3d Delta => endPoint - startPoint;
         internal override List<Segment> Segments() => new List<Segment> { Segment.Straight(startPoint, endPoint, 0, startPoint.DistanceTo(endPoint)) };
         public override void TransformBy(Matrix3d m) { AssertWriteEnabled(); startPoint = m * startPoint; endPoint = m * endPoint; }
     }
@@ -300,12 +293,11 @@ namespace Autodesk.AutoCAD.DatabaseServices
         {
             this.center = center; this.radius = radius; this.startAngle = Norm(startAngle); this.endAngle = Norm(endAngle);
         }
-        public Arc(Point3d center, Vector3d normal, double radius, double startAngle, double endAngle) : this(center, radius, startAngle, endAngle) { }
         internal static double Norm(double a) { a %= 2 * Math.PI; return a < 0 ? a + 2 * Math.PI : a; }
-        public Point3d Center { get => center; set => Set(ref center, value); }
-        public double Radius { get => radius; set => Set(ref radius, value); }
-        public double StartAngle { get => startAngle; set => Set(ref startAngle, Norm(value)); }
-        public double EndAngle { get => endAngle; set => Set(ref endAngle, Norm(value)); }
+        public Point3d Center => center;
+        public double Radius => radius;
+        public double StartAngle => startAngle;
+        public double EndAngle => endAngle;
         public double TotalAngle { get { double s = endAngle - startAngle; return s <= 0 ? s + 2 * Math.PI : s; } }
         public Vector3d Normal => Vector3d.ZAxis;
         internal override List<Segment> Segments() => new List<Segment> { Segment.Circular(center, radius, startAngle, TotalAngle, startAngle, startAngle + TotalAngle) };
@@ -324,9 +316,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
         internal double radius;
         public Circle() { }
         public Circle(Point3d center, Vector3d normal, double radius) { this.center = center; this.radius = radius; }
-        public Point3d Center { get => center; set => Set(ref center, value); }
-        public double Radius { get => radius; set => Set(ref radius, value); }
-        public Vector3d Normal => Vector3d.ZAxis;
+        public Point3d Center => center;
+        public double Radius => radius;
         internal override List<Segment> Segments() => new List<Segment> { Segment.Circular(center, radius, 0, 2 * Math.PI, 0, 2 * Math.PI) };
         public override double Area => Math.PI * radius * radius;
         public override void TransformBy(Matrix3d m) { AssertWriteEnabled(); radius *= (m * Vector3d.XAxis).Length; center = m * center; }
@@ -341,11 +332,9 @@ namespace Autodesk.AutoCAD.DatabaseServices
         internal double elevation;
 
         public Polyline() { }
-        public Polyline(int vertices) { }
         public int NumberOfVertices => vertices.Count;
         public override bool Closed { get => closed; set => Set(ref closed, value); }
         public double Elevation { get => elevation; set => Set(ref elevation, value); }
-        public Vector3d Normal => Vector3d.ZAxis;
         public bool HasBulges => vertices.Any(v => v.Bulge != 0);
 
         public void AddVertexAt(int index, Point2d pt, double bulge, double startWidth, double endWidth)
@@ -353,14 +342,10 @@ namespace Autodesk.AutoCAD.DatabaseServices
             AssertWriteEnabled();
             vertices.Insert(index, new Vertex { Point = pt, Bulge = bulge, StartWidth = startWidth, EndWidth = endWidth });
         }
-        public void RemoveVertexAt(int index) { AssertWriteEnabled(); vertices.RemoveAt(index); }
         public Point2d GetPoint2dAt(int index) => vertices[index].Point;
         public Point3d GetPoint3dAt(int index) => new Point3d(vertices[index].Point.X, vertices[index].Point.Y, elevation);
-        public void SetPointAt(int index, Point2d pt) { AssertWriteEnabled(); vertices[index].Point = pt; }
         public double GetBulgeAt(int index) => vertices[index].Bulge;
-        public void SetBulgeAt(int index, double bulge) { AssertWriteEnabled(); vertices[index].Bulge = bulge; }
         public double GetStartWidthAt(int index) => vertices[index].StartWidth;
-        public double GetEndWidthAt(int index) => vertices[index].EndWidth;
 
         internal override List<Segment> Segments()
         {
@@ -450,7 +435,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         internal Point3d position;
         public DBPoint() { }
         public DBPoint(Point3d position) { this.position = position; }
-        public Point3d Position { get => position; set => Set(ref position, value); }
+        public Point3d Position => position;
         internal override IEnumerable<Point3d> ExtentPoints() { yield return position; }
         public override void TransformBy(Matrix3d m) { AssertWriteEnabled(); position = m * position; }
     }
@@ -468,7 +453,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public Point3d Position { get => position; set => Set(ref position, value); }
         public double Rotation { get => rotation; set => Set(ref rotation, value); }
         public Scale3d ScaleFactors { get => scaleFactors; set => Set(ref scaleFactors, value); }
-        public ObjectId BlockTableRecord { get => blockTableRecord; set => Set(ref blockTableRecord, value); }
+        public ObjectId BlockTableRecord => blockTableRecord;
         public string Name => ((SymbolTableRecord)blockTableRecord.Target).Name;
 
         /// <summary>The matrix from the block's own coordinates to the drawing's.</summary>

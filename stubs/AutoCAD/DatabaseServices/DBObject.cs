@@ -51,7 +51,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
             AssertWriteEnabled();
             if (erased == erasing) return;
             erased = erasing;
-            if (db != null) db.OnErased(this, erasing);
+            if (db != null) db.OnErased(this);
         }
 
         /// <summary>The XData of every application; setting it replaces the data of the applications it names.</summary>

@@ -9,9 +9,9 @@ using Autodesk.AutoCAD.Runtime;
 
 namespace Autodesk.AutoCAD.DatabaseServices
 {
-    public enum FindFileHint { Default = 0, FontFile, CompiledShapeFile, TrueTypeFontFile, EmbeddedImageFile, XRefDrawing, PatternFile, ArxApplication, FontMapFile, UnderlayFile }
-    public enum DwgVersion { AC1009 = 16, AC1015 = 23, AC1018 = 25, AC1021 = 27, AC1024 = 29, Current = 29, MC0To0 = 29, Newest = 29 }
-    public enum FileOpenMode { OpenForReadAndReadShare = 1, OpenForReadAndWriteNoShare = 2, OpenForReadAndAllShare = 3, OpenTryForReadShare = 4 }
+    public enum FindFileHint { Default = 0, XRefDrawing = 5 }
+    public enum DwgVersion { AC1021 = 27, Current = 29 }
+    public enum FileOpenMode { OpenForReadAndWriteNoShare = 2, OpenForReadAndAllShare = 3 }
 
     public partial class Database : IDisposable
     {
@@ -77,7 +77,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public ObjectId AddDBObject(DBObject obj) => AddObject(obj, ObjectId.Null);
 
         internal void OnAppended(DBObject obj) => ObjectAppended?.Invoke(this, new ObjectEventArgs(obj));
-        internal void OnErased(DBObject obj, bool erased) => ObjectErased?.Invoke(this, new ObjectErasedEventArgs(obj, erased));
+        internal void OnErased(DBObject obj) => ObjectErased?.Invoke(this, new ObjectErasedEventArgs(obj));
 
         public event ObjectEventHandler ObjectAppended;
         public event ObjectErasedEventHandler ObjectErased;
@@ -163,7 +163,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
     public class ObjectErasedEventArgs : ObjectEventArgs
     {
-        public ObjectErasedEventArgs(DBObject dbObject, bool erased) : base(dbObject) { Erased = erased; }
-        public bool Erased { get; }
+        public ObjectErasedEventArgs(DBObject dbObject) : base(dbObject) { }
     }
 }

@@ -14,9 +14,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         private int IndexOf(string key) => entries.FindIndex(e => string.Equals(e.Key, key, StringComparison.OrdinalIgnoreCase) && !e.Value.IsErased);
 
-        public int Count => entries.Count(e => !e.Value.IsErased);
         public bool Contains(string key) => IndexOf(key) >= 0;
-        public bool Contains(ObjectId id) => entries.Any(e => e.Value == id && !id.IsErased);
 
         public ObjectId GetAt(string key)
         {
@@ -38,14 +36,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
             }
             else entries.Add(new DBDictionaryEntry(key, id));
             return id;
-        }
-
-        public void Remove(string key)
-        {
-            AssertWriteEnabled();
-            int i = IndexOf(key);
-            if (i < 0) throw new Runtime.Exception(ErrorStatus.KeyNotFound, key + " not found.");
-            entries.RemoveAt(i);
         }
 
         public string NameAt(ObjectId id) => entries.First(e => e.Value == id).Key;

@@ -7,7 +7,7 @@ using System.Linq;
 
 namespace Autodesk.AutoCAD.DatabaseServices
 {
-    public enum DynamicBlockReferencePropertyUnitsType { NoUnits = 0, Angular = 1, Distance = 2, Area = 3 }
+    public enum DynamicBlockReferencePropertyUnitsType { Distance = 2 }
 
     public sealed partial class BlockTableRecord
     {

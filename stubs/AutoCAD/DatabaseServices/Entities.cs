@@ -8,10 +8,10 @@ using Autodesk.AutoCAD.Runtime;
 
 namespace Autodesk.AutoCAD.DatabaseServices
 {
-    public enum HatchPatternType { UserDefined = 0, PreDefined = 1, CustomDefined = 2 }
-    [Flags] public enum HatchLoopTypes { Default = 0, External = 1, Polyline = 2, Derived = 4, Textbox = 8, Outermost = 16, NotClosed = 32 }
-    public enum Vertex2dType { SimpleVertex = 0, FitVertex = 1, SplineVertex = 8, SplineControlVertex = 9 }
-    public enum Vertex3dType { SimpleVertex = 0, ControlVertex = 1, FitVertex = 2 }
+    public enum HatchPatternType { PreDefined = 1 }
+    [Flags] public enum HatchLoopTypes { Default = 0, External = 1, Outermost = 16 }
+    public enum Vertex2dType { SimpleVertex = 0 }
+    public enum Vertex3dType { SimpleVertex = 0 }
 
     /// <summary>A hatch: each loop is bounded by closed curves of the drawing; holes are cut from the outer loop.</summary>
     public partial class Hatch : Entity
@@ -73,7 +73,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
     {
         internal Point3d[] points = new Point3d[4];
         public Solid() { }
-        public Solid(Point3d pointer1, Point3d pointer2, Point3d pointer3, Point3d pointer4) { points = new[] { pointer1, pointer2, pointer3, pointer4 }; }
         public Point3d GetPointAt(short index) => points[index];
         internal override IEnumerable<Point3d> ExtentPoints() => points;
         public override void TransformBy(Matrix3d m) { AssertWriteEnabled(); points = points.Select(p => m * p).ToArray(); }
@@ -90,7 +89,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         {
             this.center = center; this.majorAxis = majorAxis; this.radiusRatio = radiusRatio; this.startAngle = startAngle; this.endAngle = endAngle;
         }
-        public Point3d Center => center;
         public Vector3d MajorAxis => majorAxis;
         public Vector3d MinorAxis => new Vector3d(-majorAxis.Y, majorAxis.X, 0) * radiusRatio;
         public double RadiusRatio => radiusRatio;
@@ -109,8 +107,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
     {
         internal List<Point3d> vertices = new List<Point3d>();
         internal bool isSplined;
-        public bool IsSplined { get => isSplined; set => Set(ref isSplined, value); }
-        public bool AppendVertex(Point3d pt) { AssertWriteEnabled(); vertices.Add(pt); return true; }
+        public bool IsSplined => isSplined;
         internal override List<Segment> Segments() =>
             Enumerable.Range(0, Math.Max(0, vertices.Count - 1)).Select(i => Segment.Straight(vertices[i], vertices[i + 1], i, i + 1)).ToList();
         public override void TransformBy(Matrix3d m) { AssertWriteEnabled(); vertices = vertices.Select(p => m * p).ToList(); }

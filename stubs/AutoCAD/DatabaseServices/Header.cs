@@ -19,7 +19,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
             get => ((SymbolTable)TextStyleTableId.Target)[(string)GetVariable("TEXTSTYLE")];
             set => SetVariable("TEXTSTYLE", ((TextStyleTableRecord)value.Target).Name);
         }
-        public double Textsize { get => (double)GetVariable("TEXTSIZE"); set => SetVariable("TEXTSIZE", value); }
+        public double Textsize => (double)GetVariable("TEXTSIZE");
         public bool Orthomode { get => (short)GetVariable("ORTHOMODE") != 0; set => SetVariable("ORTHOMODE", (short)(value ? 1 : 0)); }
         /// <summary>True when the drawing plots by colour-dependent styles (PSTYLEMODE 1).</summary>
         public bool PlotStyleMode => (short)GetVariable("PSTYLEMODE") == 1;

@@ -14,17 +14,17 @@ namespace Autodesk.AutoCAD.DatabaseServices
         private void Int(string name, int value) => SetVariable(name, (short)value);
 
         public int Aunits { get => Int("AUNITS"); set => Int("AUNITS", value); }
-        public int Auprec { get => Int("AUPREC"); set => Int("AUPREC", value); }
+        public int Auprec => Int("AUPREC");
         public int Lunits { get => Int("LUNITS"); set => Int("LUNITS", value); }
-        public int Luprec { get => Int("LUPREC"); set => Int("LUPREC", value); }
-        public int Dimzin { get => Int("DIMZIN"); set => Int("DIMZIN", value); }
+        public int Luprec => Int("LUPREC");
+        public int Dimzin => Int("DIMZIN");
         public bool Angdir { get => Int("ANGDIR") == 1; set => Int("ANGDIR", value ? 1 : 0); }
         public bool Regenmode { get => Int("REGENMODE") == 1; set => Int("REGENMODE", value ? 1 : 0); }
         public UnitsValue Insunits { get => (UnitsValue)Int("INSUNITS"); set => Int("INSUNITS", (int)value); }
         public double Angbase { get => (double)GetVariable("ANGBASE"); set => SetVariable("ANGBASE", value); }
         public double Celtscale { get => (double)GetVariable("CELTSCALE"); set => SetVariable("CELTSCALE", value); }
         public double Plinewid { get => (double)GetVariable("PLINEWID"); set => SetVariable("PLINEWID", value); }
-        public double Dimscale { get => (double)GetVariable("DIMSCALE"); set => SetVariable("DIMSCALE", value); }
+        public double Dimscale => (double)GetVariable("DIMSCALE");
         public double Ltscale { get => (double)GetVariable("LTSCALE"); set => SetVariable("LTSCALE", value); }
 
         /// <summary>CECOLOR: BYLAYER, BYBLOCK or a colour number.</summary>

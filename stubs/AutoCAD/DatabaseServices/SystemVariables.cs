@@ -11,7 +11,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         {
             ["ANGBASE"] = 0.0, ["ANGDIR"] = (short)0, ["APERTURE"] = (short)10, ["ATTDIA"] = (short)0, ["ATTMODE"] = (short)1,
             ["ATTREQ"] = (short)1, ["AUNITS"] = (short)0, ["AUPREC"] = (short)0, ["CANNOSCALE"] = "1:1", ["CANNOSCALEVALUE"] = 1.0, ["CECOLOR"] = "BYLAYER",
-            ["CELTSCALE"] = 1.0, ["CELTYPE"] = "BYLAYER", ["CLAYER"] = "0", ["CMDECHO"] = (short)1, ["CMLEADERSTYLE"] = "Standard",
+            ["CELTSCALE"] = 1.0, ["CLAYER"] = "0", ["CMDECHO"] = (short)1, ["CMLEADERSTYLE"] = "Standard",
             ["CTABLESTYLE"] = "Standard", ["CVPORT"] = (short)2, ["DIMALTF"] = 25.4, ["DIMSCALE"] = 1.0, ["DIMSTYLE"] = "Standard",
             ["DIMZIN"] = (short)0, ["DRAGMODE"] = (short)2, ["DWGPREFIX"] = "", ["HIGHLIGHT"] = (short)1,
             ["INSUNITS"] = (short)1, ["INSUNITSDEFSOURCE"] = (short)1, ["INSUNITSDEFTARGET"] = (short)1, ["LOGINNAME"] = "user",

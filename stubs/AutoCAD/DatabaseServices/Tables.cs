@@ -16,20 +16,15 @@ using ClosedXML.Excel;
 namespace Autodesk.AutoCAD.DatabaseServices
 {
     [Flags] public enum RowType { DataRow = 1, TitleRow = 2, HeaderRow = 4 }
-    [Flags]
-    public enum GridLineType
-    {
-        HorizontalTop = 1, HorizontalInside = 2, HorizontalBottom = 4, VerticalLeft = 8, VerticalInside = 16, VerticalRight = 32,
-        AllGridLines = 63
-    }
-    [Flags] public enum CellStates { None = 0, ContentModifiedAfterUpdate = 32, FormatModifiedAfterUpdate = 64 }
-    public enum CellAlignment { TopLeft = 1, TopCenter, TopRight, MiddleLeft, MiddleCenter, MiddleRight, BottomLeft, BottomCenter, BottomRight }
+    [Flags] public enum GridLineType { HorizontalTop = 1, HorizontalBottom = 4, VerticalLeft = 8, VerticalRight = 32, AllGridLines = 63 }
+    [Flags] public enum CellStates { ContentModifiedAfterUpdate = 32, FormatModifiedAfterUpdate = 64 }
+    public enum CellAlignment { TopCenter = 2, MiddleCenter = 5 }
     public enum Visibility { Visible = 0, Invisible = 1 }
-    [Flags] public enum FormatOption { ForEditing = 1, IgnoreMtextFormat = 8 }
-    public enum UpdateDirection { SourceToData = 1, DataToSource = 2 }
+    [Flags] public enum FormatOption { IgnoreMtextFormat = 8 }
+    public enum UpdateDirection { SourceToData = 1 }
     [Flags] public enum UpdateOption { None = 0 }
-    [Flags] public enum TableBreakOptions { None = 0, RepeatTopLabels = 2, AllowManualPositions = 8, AllowManualHeights = 16 }
-    [Flags] public enum DataLinkOption { None = 0, PersistCache = 1 }
+    [Flags] public enum TableBreakOptions { RepeatTopLabels = 2, AllowManualPositions = 8, AllowManualHeights = 16 }
+    [Flags] public enum DataLinkOption { PersistCache = 1 }
 
     public partial class TableStyle : DBObject
     {
@@ -182,13 +177,12 @@ namespace Autodesk.AutoCAD.DatabaseServices
     public partial class CellRange
     {
         internal readonly Table table;
-        internal CellRange(Table table, int topRow, int leftColumn, int bottomRow, int rightColumn)
+        internal CellRange(Table table, int topRow, int leftColumn, int rightColumn)
         {
-            this.table = table; TopRow = topRow; LeftColumn = leftColumn; BottomRow = bottomRow; RightColumn = rightColumn;
+            this.table = table; TopRow = topRow; LeftColumn = leftColumn; RightColumn = rightColumn;
         }
         public int TopRow { get; }
         public int LeftColumn { get; }
-        public int BottomRow { get; }
         public int RightColumn { get; }
         public Cell this[int row, int column] => new Cell(table, row, column);
     }
@@ -196,7 +190,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
     /// <summary>One cell; what it does not set itself comes from the table style's row format.</summary>
     public partial class Cell : CellRange
     {
-        internal Cell(Table table, int row, int column) : base(table, row, column, row, column) { }
+        internal Cell(Table table, int row, int column) : base(table, row, column, column) { }
         private Table.CellData Data => table.cells[TopRow][LeftColumn];
         private T Write<T>(T value) { table.AssertWriteEnabled(); return value; }
 
@@ -235,7 +229,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public CellRange GetMergeRange()
         {
             int[] m = table.merges.FirstOrDefault(x => x[0] <= TopRow && TopRow <= x[2] && x[1] <= LeftColumn && LeftColumn <= x[3]);
-            return m == null ? new CellRange(table, TopRow, LeftColumn, TopRow, LeftColumn) : new CellRange(table, m[0], m[1], m[2], m[3]);
+            return m == null ? new CellRange(table, TopRow, LeftColumn, LeftColumn) : new CellRange(table, m[0], m[1], m[3]);
         }
     }
 
@@ -296,7 +290,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         internal List<double> breakHeights = new List<double>();
 
         public ObjectId TableStyle { get => tableStyle; set => Set(ref tableStyle, value); }
-        public CellRange Cells => new CellRange(this, 0, 0, rowHeights.Length - 1, columnWidths.Length - 1);
+        public CellRange Cells => new CellRange(this, 0, 0, columnWidths.Length - 1);
         public RowsCollection Rows => new RowsCollection(this);
         public ColumnsCollection Columns => new ColumnsCollection(this);
         public double Width => columnWidths.Sum();

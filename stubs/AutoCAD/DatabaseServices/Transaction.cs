@@ -14,7 +14,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         internal TransactionManager(Database db) { this.db = db; }
 
         public Transaction TopTransaction => stack.Count == 0 ? null : stack.Peek();
-        public int NumberOfActiveTransactions => stack.Count;
 
         public Transaction StartTransaction()
         {
@@ -22,8 +21,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
             stack.Push(tr);
             return tr;
         }
-
-        public OpenCloseTransaction StartOpenCloseTransaction() => new OpenCloseTransaction(this);
 
         public void AddNewlyCreatedDBObject(DBObject obj, bool add) => TopTransaction?.AddNewlyCreatedDBObject(obj, add);
 
@@ -112,11 +109,5 @@ namespace Autodesk.AutoCAD.DatabaseServices
         }
 
         public void Dispose() { if (!ended) Abort(); }
-    }
-
-    /// <summary>A transaction whose objects are opened and closed one by one; here it behaves as a transaction.</summary>
-    public partial class OpenCloseTransaction : Transaction
-    {
-        internal OpenCloseTransaction(TransactionManager manager) : base(manager) { }
     }
 }

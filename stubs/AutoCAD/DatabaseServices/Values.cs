@@ -9,7 +9,7 @@ using Autodesk.AutoCAD.Runtime;
 
 namespace Autodesk.AutoCAD.DatabaseServices
 {
-    public enum OpenMode { ForRead = 0, ForWrite = 1, ForNotify = 2 }
+    public enum OpenMode { ForRead = 0, ForWrite = 1 }
 
     public partial struct Handle : IEquatable<Handle>
     {

@@ -11,7 +11,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
     public sealed partial class BlockTableRecord
     {
         internal bool isFromOverlayReference, isUnloaded;
-        public string PathName { get => pathName; set => Set(ref pathName, value); }
+        public string PathName => pathName;
     }
 
     public partial class Database

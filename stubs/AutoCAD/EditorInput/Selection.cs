@@ -77,7 +77,6 @@ namespace Autodesk.AutoCAD.EditorInput
     {
         private readonly List<ObjectId> ids;
         internal SelectionSet(List<ObjectId> ids) { this.ids = ids; }
-        public int Count => ids.Count;
         public ObjectId[] GetObjectIds() => ids.ToArray();
     }
 

@@ -1,6 +1,6 @@
 // Stand-in for AutoCAD's selection sets: a selection prompt reads the entities' handles from one line (space between
-// them) and keeps only those the filter passes; it becomes the previous selection. The implied (pickfirst) selection
-// is what was set on the editor; the last entity is the newest one in the current space. Object snaps (NEAR, END, MID,
+// them) and keeps only those the filter passes; it becomes the previous selection. Nothing is picked before a command
+// at the command line, so the implied (pickfirst) selection is empty; the last entity is the newest one in the current space. Object snaps (NEAR, END, MID,
 // CEN) go to the point of the drawing's curves nearest the given one.
 using System;
 using System.Collections.Generic;
@@ -13,7 +13,7 @@ namespace Autodesk.AutoCAD.EditorInput
 {
     public partial class Editor
     {
-        private ObjectId[] implied = new ObjectId[0], previous = new ObjectId[0];
+        private ObjectId[] previous = new ObjectId[0];
 
         private static PromptSelectionResult Result(IEnumerable<ObjectId> ids)
         {
@@ -21,8 +21,7 @@ namespace Autodesk.AutoCAD.EditorInput
             return new PromptSelectionResult(live.Count > 0 ? PromptStatus.OK : PromptStatus.Error, new SelectionSet(live));
         }
 
-        public void SetImpliedSelection(ObjectId[] selectedObjects) => implied = selectedObjects ?? new ObjectId[0];
-        public PromptSelectionResult SelectImplied() => Result(implied);
+        public PromptSelectionResult SelectImplied() => Result(new ObjectId[0]);
         public PromptSelectionResult SelectPrevious() => Result(previous);
 
         public PromptSelectionResult SelectLast()
