@@ -55,12 +55,8 @@ namespace Autodesk.Civil.Roadway.DatabaseServices
     public partial class BaselineCollection : IEnumerable
     {
         internal List<Baseline> items = new List<Baseline>();
-        public Baseline Add(string baselineName, ObjectId alignmentId, ObjectId profileId)
-        {
-            var b = new Baseline { Name = baselineName, AlignmentId = alignmentId, ProfileId = profileId };
-            items.Add(b);
-            return b;
-        }
+        public Baseline Add(string baselineName, ObjectId alignmentId, ObjectId profileId) =>
+            items.Added(new Baseline { Name = baselineName, AlignmentId = alignmentId, ProfileId = profileId });
         public IEnumerator GetEnumerator() => items.GetEnumerator();
     }
 
@@ -105,12 +101,8 @@ namespace Autodesk.Civil.Roadway.DatabaseServices
     public partial class BaselineRegionCollection : IEnumerable
     {
         internal List<BaselineRegion> items = new List<BaselineRegion>();
-        public BaselineRegion Add(string regionName, double startStation, double endStation)
-        {
-            var r = new BaselineRegion { Name = regionName, StartStation = startStation, EndStation = endStation };
-            items.Add(r);
-            return r;
-        }
+        public BaselineRegion Add(string regionName, double startStation, double endStation) =>
+            items.Added(new BaselineRegion { Name = regionName, StartStation = startStation, EndStation = endStation });
         public IEnumerator GetEnumerator() => items.GetEnumerator();
     }
 
@@ -118,12 +110,7 @@ namespace Autodesk.Civil.Roadway.DatabaseServices
     public partial class AppliedAssemblyCollection : IEnumerable
     {
         internal List<AppliedAssembly> items = new List<AppliedAssembly>();
-        public AppliedAssembly Add(double station)
-        {
-            var a = new AppliedAssembly { Station = station };
-            items.Add(a);
-            return a;
-        }
+        public AppliedAssembly Add(double station) => items.Added(new AppliedAssembly { Station = station });
         public AppliedAssembly GetItemAt(double station) =>
             items.FirstOrDefault(a => Math.Abs(a.Station - station) < 1e-6) ?? throw new ArgumentException("No assembly is applied at station " + station + ".");
         public IEnumerator GetEnumerator() => items.GetEnumerator();
@@ -144,8 +131,7 @@ namespace Autodesk.Civil.Roadway.DatabaseServices
             var l = new CalculatedLink();
             l.CorridorCodes.items.AddRange(codes);
             l.CalculatedPoints.items.AddRange(points);
-            items.Add(l);
-            return l;
+            return items.Added(l);
         }
         public IEnumerator GetEnumerator() => items.GetEnumerator();
     }
@@ -195,5 +181,18 @@ namespace Autodesk.Civil.Roadway.DatabaseServices
     {
         internal AppliedSubassembly(BaseBaseline baseline) { BaselineHookedTo = baseline; }
         public BaseBaseline BaselineHookedTo { get; }
+    }
+}
+
+namespace Autodesk
+{
+    internal static class Lists
+    {
+        /// <summary>Adds the item to the list and gives it back, as the collections' Add methods do.</summary>
+        internal static T Added<T>(this System.Collections.Generic.List<T> list, T item)
+        {
+            list.Add(item);
+            return item;
+        }
     }
 }

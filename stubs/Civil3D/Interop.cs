@@ -122,12 +122,7 @@ namespace Autodesk.AECC.Interop.Survey
         internal AeccSurveyNetworks(List<AeccSurveyNetwork> items) { this.items = items; }
         public IEnumerator GetEnumerator() => items.GetEnumerator();
 
-        public AeccSurveyNetwork Add(string name)
-        {
-            var n = new AeccSurveyNetwork { Name = name };
-            items.Add(n);
-            return n;
-        }
+        public AeccSurveyNetwork Add(string name) => items.Added(new AeccSurveyNetwork { Name = name });
     }
 
     public class AeccSurveyNetwork
