@@ -31,7 +31,13 @@ namespace Autodesk.AutoCAD.DatabaseServices
         }
 
         public TransactionManager TransactionManager => transactionManager;
-        public string Filename { get; internal set; } = "";
+        private string filename = "";
+        /// <summary>The drawing's file; its folder is the drawing's DWGPREFIX, as AutoCAD gives it.</summary>
+        public string Filename
+        {
+            get => filename;
+            internal set { filename = value; variables["DWGPREFIX"] = value == "" ? "" : Path.GetDirectoryName(value) + Path.DirectorySeparatorChar; }
+        }
 
         public ObjectId BlockTableId => roots["BlockTable"];
         public ObjectId LayerTableId => roots["LayerTable"];

@@ -1,5 +1,5 @@
 // Stand-in for AutoCAD's system variables: the ones LorreZo reads or sets, each with the type and the
-// value a new drawing has. They are kept in the drawing.
+// value a new drawing has (LOGINNAME: the user's login name). They are kept in the drawing.
 using System.Collections.Generic;
 using Autodesk.AutoCAD.Geometry;
 
@@ -14,7 +14,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
             ["CELTSCALE"] = 1.0, ["CLAYER"] = "0", ["CMDECHO"] = (short)1, ["CMLEADERSTYLE"] = "Standard",
             ["CTABLESTYLE"] = "Standard", ["CVPORT"] = (short)2, ["DIMALTF"] = 25.4, ["DIMSCALE"] = 1.0, ["DIMSTYLE"] = "Standard",
             ["DIMZIN"] = (short)0, ["DRAGMODE"] = (short)2, ["DWGPREFIX"] = "", ["HIGHLIGHT"] = (short)1,
-            ["INSUNITS"] = (short)1, ["INSUNITSDEFSOURCE"] = (short)1, ["INSUNITSDEFTARGET"] = (short)1, ["LOGINNAME"] = "user",
+            ["INSUNITS"] = (short)1, ["INSUNITSDEFSOURCE"] = (short)1, ["INSUNITSDEFTARGET"] = (short)1, ["LOGINNAME"] = System.Environment.UserName,
             ["LTSCALE"] = 1.0, ["LUNITS"] = (short)2, ["LUPREC"] = (short)4, ["MODEMACRO"] = "", ["MSLTSCALE"] = (short)1,
             ["ORTHOMODE"] = (short)0, ["OSMODE"] = (short)4133, ["PICKBOX"] = (short)3, ["PICKSTYLE"] = (short)1,
             ["PLINEWID"] = 0.0, ["PSLTSCALE"] = (short)1, ["PSTYLEMODE"] = (short)1, ["REGENMODE"] = (short)1, ["SNAPANG"] = 0.0,

@@ -47,7 +47,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         public DBObject GetObject(ObjectId id, OpenMode mode) => GetObject(id, mode, false, false);
         public DBObject GetObject(ObjectId id, OpenMode mode, bool openErased) => GetObject(id, mode, openErased, false);
-        public virtual DBObject GetObject(ObjectId id, OpenMode mode, bool openErased, bool forceOpenOnLockedLayer)
+        public DBObject GetObject(ObjectId id, OpenMode mode, bool openErased, bool forceOpenOnLockedLayer)
         {
             DBObject obj = id.Target;
             if (obj.erased && !openErased) throw new Runtime.Exception(ErrorStatus.WasErased);
@@ -69,7 +69,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         internal void Appended(DBObject obj) { appended.Add(obj); opened.Add(obj); }
 
-        public virtual void Commit()
+        public void Commit()
         {
             if (ended) return;
             End();
@@ -82,7 +82,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
             }
         }
 
-        public virtual void Abort()
+        public void Abort()
         {
             if (ended) return;
             End();
