@@ -1,6 +1,6 @@
 // Stand-in for AutoCAD's Autodesk.AutoCAD.EditorInput: the editor writes to the command line and takes
-// each prompt's answer from the next line the user types: an entity by its handle, a point as x,y[,z], a
-// number, a keyword, an empty line for Enter, ^C to cancel.
+// each prompt's answer from the next line the user types: an entity by its handle (a picked point may follow
+// it), a point as x,y[,z], a number, a keyword, an empty line for Enter, ^C to cancel.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -56,7 +56,7 @@ namespace Autodesk.AutoCAD.EditorInput
                 if (c != null) return new PromptEntityResult(c.Status, c.StringResult, ObjectId.Null);
                 if (a.Length == 0) return new PromptEntityResult(PromptStatus.Error, "", ObjectId.Null);
                 Database db = document.Database;
-                if (long.TryParse(a, NumberStyles.HexNumber, CultureInfo.InvariantCulture, out long h)
+                if (long.TryParse(a.Split(' ')[0], NumberStyles.HexNumber, CultureInfo.InvariantCulture, out long h)
                     && db.TryGetObjectId(new Handle(h), out ObjectId id) && !id.IsErased && id.Target is Entity)
                 {
                     if (options.allowed.Count > 0 && !options.allowed.Any(t => t.Key.IsInstanceOfType(id.Target) && (t.Value || t.Key == id.Target.GetType())))
