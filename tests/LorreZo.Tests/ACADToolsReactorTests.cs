@@ -176,6 +176,20 @@ namespace LorreZo.Tests
         }
 
         [Fact]
+        public void ASolidMaskLeavesNoBoundaryPolylineWhenItsTextIsMovedOrErased()
+        {
+            AT.SMTools.SetDwg("AnnoMaskType", "Solid");
+            ObjectId text = Add(new DBText { TextString = "LOT 9", Position = new Point3d(10, 10, 0), Height = 2 });
+            AT.SMMasking.Mask(text, false);
+            h.Command("MOVE", text.Handle.ToString(), "0,0", "10,0");
+            ObjectId[] live = Read<BlockTableRecord>(h.Database.CurrentSpaceId).Cast<ObjectId>().Where(i => !i.IsErased).ToArray();
+            Assert.Equal(new[] { Read<Group>(MaskGroupOf(text)).GetAllEntityIds()[1], text }, live);   // the text drawn over its mask
+            Assert.IsType<Hatch>(Read<Entity>(live[0]));
+            h.Command("ERASE", text.Handle.ToString());
+            Assert.DoesNotContain(Read<BlockTableRecord>(h.Database.CurrentSpaceId).Cast<ObjectId>(), i => !i.IsErased);
+        }
+
+        [Fact]
         public void AnElevationLabelWithoutItsSourceShowsQuestionMarksAndAreaLabelsFollowTheUnits()
         {
             ObjectId label = Label("G-LABEL-X", new Point3d(50, 10, 0), 12);

@@ -67,6 +67,15 @@ namespace LorreZo.Tests
         }
 
         [Fact]
+        public void ACurvedFirstPipePickedAgainstItsDirectionIsTurnedRound()
+        {
+            Run("MH-3", "MH-1", "Center");
+            List<Point3d> v = Vertices();
+            Assert.Equal((new Point2d(110, 60), new Point2d(0, 0)), (new Point2d(v[0].X, v[0].Y), new Point2d(v.Last().X, v.Last().Y)));
+            Assert.Equal(v.Count, v.Distinct().Count());
+        }
+
+        [Fact]
         public void ChordLengthIsKeptInTheDrawingAndAChordLongerThanTheCurveKeepsItsEndVertex()
         {
             Run("C", "100", "MH-1", "MH-4", "Center");

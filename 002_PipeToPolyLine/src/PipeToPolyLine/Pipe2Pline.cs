@@ -102,6 +102,7 @@ namespace LorreZo.SMPipe2Pline
         private Point3dCollection getPipesEnds(ObjectIdCollection i_path)
         {
             Point3dCollection pipesEndsList = new Point3dCollection();
+            int pipeCount = 0;
 
             foreach (ObjectId objId in i_path)
             {
@@ -114,17 +115,20 @@ namespace LorreZo.SMPipe2Pline
                     double dblPipeRadius = objPipe.Radius;
 
                     // if number of pipes to make Polyline is >1 make sure next pipe starts at end of previous pipe
-                    if (pipesEndsList.Count == 2)
+                    if (++pipeCount == 2)
                     {
                         double dblDistSt = (objPipe.StartPoint - pipesEndsList[0]).Length;
-                        double dblDistEd = (objPipe.StartPoint - pipesEndsList[1]).Length;
+                        double dblDistEd = (objPipe.StartPoint - pipesEndsList[pipesEndsList.Count - 1]).Length;
 
                         // reverse pipesEndsList?
                         if (dblDistEd > dblDistSt)
                         {
-                            Point3d temp = pipesEndsList[0];
-                            pipesEndsList[0] = pipesEndsList[1];
-                            pipesEndsList[1] = temp;
+                            for (int i = 0, j = pipesEndsList.Count - 1; i < j; i++, j--)
+                            {
+                                Point3d temp = pipesEndsList[i];
+                                pipesEndsList[i] = pipesEndsList[j];
+                                pipesEndsList[j] = temp;
+                            }
                         }
                     }
 

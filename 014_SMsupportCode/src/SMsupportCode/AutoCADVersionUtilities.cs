@@ -18,10 +18,12 @@ namespace VellaVo.ACADTools
         }
 
         [LispFunction("smListAssemblies")]
-        public System.Collections.Generic.List<string> smListAssemblies(ResultBuffer resBuf)
+        public ResultBuffer smListAssemblies(ResultBuffer resBuf)
         {
             System.Collections.Generic.List<string> arms = SMSetup.GetLoadedAssemblies();
-            return arms;
+            ResultBuffer rslt = new ResultBuffer();
+            foreach (string arm in arms) rslt.Add(new TypedValue((int)LispDataType.Text, arm));
+            return rslt;
         }
 
         [LispFunction("smSetSurveyWorkingFolder")]

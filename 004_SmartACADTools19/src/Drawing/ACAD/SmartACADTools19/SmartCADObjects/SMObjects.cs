@@ -668,6 +668,9 @@ namespace VellaVo.ACADTools
 
                     habj.EvaluateHatch(true);
 
+                    // Keep the boundary object only when asked to
+                    if (!boundary) trans.GetObject(objId, OpenMode.ForWrite).Erase();
+
                     // Save the new object to the database
                     trans.Commit();
                 }
