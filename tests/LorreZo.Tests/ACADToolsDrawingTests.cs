@@ -100,7 +100,7 @@ namespace LorreZo.Tests
             Assert.Equal(new[] { "*Model_Space", "*Paper_Space", "SITE", "tree" }, AT.SMLists.GetBlockNames(true, false).Cast<string>());
             Assert.Equal(new[] { "SITE" }, AT.SMLists.GetBlockNames(true, true).Cast<string>());
             Assert.Equal(new[] { "L100", "Standard" }, AT.SMLists.GetTextStyleNames());
-            Assert.Empty(AT.SMLists.GetTableStyleNames());
+            Assert.Equal(new[] { "Standard" }, AT.SMLists.GetTableStyleNames().Cast<string>());
             Assert.Equal(new[] { "ByBlock", "ByLayer", "Continuous" }, AT.SMLists.GetLinetypeNames().Cast<string>());
 
             ObjectId pipe = AT.SMLists.GetLayerId("C-PIPE");

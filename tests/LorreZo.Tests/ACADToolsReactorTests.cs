@@ -206,10 +206,13 @@ namespace LorreZo.Tests
             XData(boundary, "LorreZo_Area", S(area1.Handle.ToString()), S(area2.Handle.ToString()));
             AT.SMArea.smUpdArLb(boundary);
             Assert.Equal(("2,500.00 SQ METERS", "0.25 HECTARES"), (Read<DBText>(area1).TextString, Read<DBText>(area2).TextString));
-            ObjectId open = Add(new Polyline());
+            var line = new Polyline();
+            line.AddVertexAt(0, new Point2d(10, 0), 0, 0, 0);
+            line.AddVertexAt(1, new Point2d(60, 50), 0, 0, 0);
+            ObjectId open = Add(line);
             XData(open, "LorreZo_Area", S(area1.Handle.ToString()), S(""));
-            AT.SMArea.smUpdArLb(open);
-            Assert.Contains("AutoCAD cannot find area for selected object.", h.Output);
+            Assert.Contains("AutoCAD cannot find area for selected object.", h.Command("MOVE", open.Handle.ToString(), "0,0", "25,4"));
+            Assert.Equal("2,500.00 SQ METERS", Read<DBText>(area1).TextString);
         }
     }
 }

@@ -55,6 +55,7 @@ namespace LorreZo.Tests
             SMTools.SMSetDwg("HorizScale", 40.0);
             ObjectId id = SMTables.SMCreateTableStyle();
             Assert.Contains("LorreZo", SMLists.GetTableStyleNames().Cast<string>());
+            Assert.NotEqual(ObjectId.Null, h.Database.Tablestyle);   // SMLT reads the drawing's current style next
             VellaVo.ACADTools.SMTools.SetDwg("HorizScale", 20.0);   // the drawing setup's scale, in the same store
             Assert.Equal(id, SMTables.SMCreateTableStyle());
             Assert.Equal(new[] { 4.0, 4.0, 4.0, 6.0 }, Heights(id));   // text 0.1 x 40 on each row, margins 0.025 x 40

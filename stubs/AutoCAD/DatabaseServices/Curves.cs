@@ -263,11 +263,14 @@ namespace Autodesk.AutoCAD.DatabaseServices
             get
             {
                 double a = 0;
-                foreach (Segment s in Segments())
+                List<Segment> segments = Segments();
+                foreach (Segment s in segments)
                 {
                     a += (s.A.X * s.B.Y - s.B.X * s.A.Y) / 2;
                     if (s.IsArc) a += s.Radius * s.Radius * (s.Sweep - Math.Sin(s.Sweep)) / 2;
                 }
+                // the closing chord, from the end back to the start (nothing when the curve is closed)
+                if (segments.Count > 0) a += (segments.Last().B.X * segments[0].A.Y - segments[0].A.X * segments.Last().B.Y) / 2;
                 return Math.Abs(a);
             }
         }

@@ -129,7 +129,9 @@ namespace Autodesk.AutoCAD.DatabaseServices
             ((SymbolTable)DimStyleTableId.Target).Add(new DimStyleTableRecord { Name = "Standard" });
             var nod = (DBDictionary)NamedObjectsDictionaryId.Target;
             nod.SetAt("ACAD_GROUP", new DBDictionary());
-            nod.SetAt("ACAD_TABLESTYLE", new DBDictionary());
+            var tableStyles = new DBDictionary();
+            nod.SetAt("ACAD_TABLESTYLE", tableStyles);
+            tableStyles.SetAt("Standard", new TableStyle());
             foreach (DBObject o in objects.Values) o.openMode = null;
         }
 
