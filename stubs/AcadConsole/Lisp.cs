@@ -177,7 +177,8 @@ namespace AcadConsole
                         items.Add(Item(values, ref i));
                     }
                     return "(" + string.Join(" ", items) + ")";
-                default: return Atom(tv.Value);
+                default:   // an item with a drawing-data (DXF) code comes back to LISP as a dotted pair, as entget gives it
+                    return tv.TypeCode < (short)LispDataType.Double ? "(" + tv.TypeCode + " . " + Atom(tv.Value) + ")" : Atom(tv.Value);
             }
         }
 

@@ -28,8 +28,8 @@ namespace VellaVo.C3DTools
 					Autodesk.Civil.ApplicationServices.CivilDocument drwg = Autodesk.Civil.ApplicationServices.CivilApplication.ActiveDocument;
 					left = drwg.Settings.DrawingSettings.AbbreviationsSettings.GeneralText.Left;
 					right = drwg.Settings.DrawingSettings.AbbreviationsSettings.GeneralText.Right;
-					rb1.Add(new TypedValue((int)DxfCode.Text, left));
-					rb1.Add(new TypedValue((int)DxfCode.Text, right));
+					rb1.Add(new TypedValue((int)LispDataType.Text, left));
+					rb1.Add(new TypedValue((int)LispDataType.Text, right));
 				}
 				catch (System.Exception e)
 				{

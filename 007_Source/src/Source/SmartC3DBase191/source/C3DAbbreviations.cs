@@ -82,8 +82,8 @@ namespace VellaVo.C3DTools
                 strRight = civDoc.Settings.DrawingSettings.AbbreviationsSettings.GeneralText.Right;;
 
                 //Resultbuffer size declaration  
-                rb.Add(new TypedValue((int)DxfCode.Text, strLeft));
-                rb.Add(new TypedValue((int)DxfCode.Text, strRight));
+                rb.Add(new TypedValue((int)LispDataType.Text, strLeft));
+                rb.Add(new TypedValue((int)LispDataType.Text, strRight));
 
             return rb;
 
