@@ -216,8 +216,8 @@ namespace VellaVo.C3DTools
 					dbEndStation = (double)-99999;;
 					try
 					{
-						dbEndOffset = pipPipe.EndOffset;
-						dbEndStation = pipPipe.EndStation;
+						dbStartStationOff = pipPipe.StartOffset;
+						dbStartStationOffset = pipPipe.StartStation;
 					}
 					catch
 					{

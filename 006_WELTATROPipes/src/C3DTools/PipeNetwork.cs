@@ -236,8 +236,8 @@ namespace VellaVo.C3DTools
 
                     try
                     {
-                        EndOffset = pipe.EndOffset;
-                        EndStation = pipe.EndStation;
+                        OwnerRuleBasedOffsetType = pipe.StartStation;
+                        StructureRuleOffset = pipe.StartOffset;
                     }
                     catch { }
                     double Slope = pipe.Slope;
