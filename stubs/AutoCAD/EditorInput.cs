@@ -168,7 +168,12 @@ namespace Autodesk.AutoCAD.EditorInput
         public string Default { get; set; }
         public void Add(string globalName) => Add(globalName, globalName, globalName);
         public void Add(string globalName, string localName) => Add(globalName, localName, localName);
-        public void Add(string globalName, string localName, string displayName) => keywords.Add(new Keyword(globalName, localName, displayName));
+        /// <summary>A keyword is one word: a name with a space is refused.</summary>
+        public void Add(string globalName, string localName, string displayName)
+        {
+            if (globalName.Contains(" ") || localName.Contains(" ")) throw new Runtime.Exception(Runtime.ErrorStatus.InvalidInput);
+            keywords.Add(new Keyword(globalName, localName, displayName));
+        }
         public IEnumerator GetEnumerator() => keywords.GetEnumerator();
 
         public string GetDisplayString(bool showNoDefault) =>

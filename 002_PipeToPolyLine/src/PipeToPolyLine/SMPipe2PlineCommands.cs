@@ -41,7 +41,7 @@ namespace LorreZo.SMPipe2Pline
                 eOpts.SetRejectMessage("\nSelected entity must be of type: Structure, Pipe ");
                 eOpts.AddAllowedClass(typeof(Pipe), true);
                 eOpts.AddAllowedClass(typeof(Structure), true);
-                eOpts.Keywords.Add("Chord length");
+                eOpts.Keywords.Add("Chord");
                 eOpts.AppendKeywordsToMessage = true;
 
                 PromptEntityResult eRes = ed.GetEntity(eOpts);
