@@ -1869,7 +1869,7 @@ namespace VellaVo.ACADTools
                                 BlockReference inserRef = tr.GetObject(insertId, OpenMode.ForRead, true) as BlockReference;
                                 angle1 = inserRef.Rotation;
                                 pnt1 = new Point3d(firVect1.X, firVect1.Y, 0.0);
-                                RVal = SMMath.LATR(SMPoints.Angle(new Point3d(0.0, 0.0, 0.0), pnt1) + angle1);
+                                RVal = SMMath.LATR(SMPoints.Angle(new Point3d(0.0, 0.0, 0.0), pnt1));
                             }
                             else
                             {
