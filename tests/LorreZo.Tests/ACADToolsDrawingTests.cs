@@ -184,6 +184,8 @@ namespace LorreZo.Tests
             var dense = Read<Polyline>(AT.SMLines.smPlineAdd(arced.ObjectId));
             Assert.Equal(new[] { 0, 5, 14, 20, 20, 20 }.Select(v => (double)v), Enumerable.Range(0, dense.NumberOfVertices).Select(i => Math.Round(dense.GetPoint2dAt(i).X)));
             Assert.Equal((5.0, false), (dense.Elevation, dense.HasBulges));
+            var closing = new DoubleCollection { 0, 0, 1 };
+            Assert.Equal(7, Read<Polyline>(AT.SMLines.smPlineAdd(AT.SMLines.smPLine(pts, closing, widths, widths, 0, true))).NumberOfVertices);   // the closing half circle in four chords
 
             var ellipse = Read<Ellipse>(AT.SMLines.smEllipse(new Point3d(1, 1, 0), 4, 2));
             Assert.Equal((new Vector3d(0, 2, 0), 0.5), (ellipse.MajorAxis, ellipse.RadiusRatio));

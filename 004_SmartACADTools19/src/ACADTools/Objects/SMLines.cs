@@ -175,7 +175,7 @@ namespace VellaVo.ACADTools
                         // calc bulge length
                         bSng = srcPly.GetBulgeAt(indexPt);
                         curDist = srcPly.GetDistanceAtParameter(indexPt);
-                        if (bSng != 0 && indexPt < nbrOfVert - 1)
+                        if (bSng != 0 && (indexPt < nbrOfVert - 1 || closed))
                         {
                             nxtDist = srcPly.GetDistanceAtParameter(indexPt + 1);
                             curDist = curDist + 10;
