@@ -54,6 +54,7 @@ namespace LorreZo
                     
                     if (!retVal.IsErased)
                         return retVal;                      // quick short-cut
+                    retVal = ObjectId.Null;
 
                     // the alternative covers a case where the table may have entries that are inactive-erased, indicated by their symbol's erased Property
 

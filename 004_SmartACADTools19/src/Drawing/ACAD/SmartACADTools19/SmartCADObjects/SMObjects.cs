@@ -27,6 +27,7 @@ namespace VellaVo.ACADTools
                     OId = ThisTable[Name];
                     if (true == OId.IsErased)
                     {
+                        OId = ObjectId.Null;
                         // The direct hit is an erased one.
                         // Enumerate entire table, filter out those that are not erased...
 
