@@ -18,6 +18,7 @@ namespace VellaVo.ACADTools
         static Point3dCollection _pts3dLst = new Point3dCollection();
         private static bool _smMVOff = false;
         private static Document _doc;
+        private static string _smOuterCmd = "";
 
         public static void doc_CommandWillStart(object sender, CommandEventArgs e)
         {
@@ -51,14 +52,18 @@ namespace VellaVo.ACADTools
             }
             else if(LstSMVi.Contains(_strCmd))
             {
-                _smMVOff = false;
-                _ids.Clear();
-                _doc.CommandCancelled += new CommandEventHandler(_doc_CommandEnded);
-                _doc.CommandEnded += new CommandEventHandler(_doc_CommandEnded); 
-                _doc.CommandFailed += new CommandEventHandler(_doc_CommandEnded);
+                if("" == _smOuterCmd)
+                {
+                    _smMVOff = false;
+                    _ids.Clear();
+                    _doc.CommandCancelled += new CommandEventHandler(_doc_CommandEnded);
+                    _doc.CommandEnded += new CommandEventHandler(_doc_CommandEnded); 
+                    _doc.CommandFailed += new CommandEventHandler(_doc_CommandEnded);
+                }
             }
             else if(LstSMMV.Contains(_strCmd))
             {
+                _smOuterCmd = _strCmd;
                 _smMVOff = false;
                 _ids.Clear();
                 _doc.Database.ObjectAppended += new ObjectEventHandler(_db_ObjectAppended);
@@ -142,6 +147,10 @@ namespace VellaVo.ACADTools
             if(LstSMVi.Contains(_strCmd))
             {
                 SMTools.PrtLt();
+                if("" != _smOuterCmd)
+                {
+                    return;
+                }
             }
             else if(LstSMAtE.Contains(_strCmd))
             {
@@ -518,6 +527,7 @@ namespace VellaVo.ACADTools
 
         private static void removeEventHandlers()
         {
+            _smOuterCmd = "";
             _doc.CommandCancelled -= new CommandEventHandler(_doc_CommandEnded);
             _doc.CommandEnded -= new CommandEventHandler(_doc_CommandEnded); 
             _doc.CommandFailed -= new CommandEventHandler(_doc_CommandEnded);
