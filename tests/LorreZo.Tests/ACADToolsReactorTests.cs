@@ -169,6 +169,9 @@ namespace LorreZo.Tests
                 Read<Wipeout>(group[1]).GetVertices().Cast<Point3d>().Take(4));
             Assert.Equal("0.25", AT.SMTools.GetEnv("Anno:MaskOffset"));
             Assert.Equal((true, 1.25), (Read<MText>(note).BackgroundFill, Read<MText>(note).BackgroundScaleFactor));
+            ObjectId dimension = Add(new AlignedDimension(Point3d.Origin, new Point3d(10, 0, 0), new Point3d(0, 2, 0), "", ObjectId.Null));
+            AT.SMMasking.Mask(dimension, false);
+            Assert.Equal(1, Read<AlignedDimension>(dimension).Dimtfill);
             Assert.True(AT.SMMasking.UnMask(text) && AT.SMMasking.UnMask(note));
             Assert.True(group[1].IsErased && !text.IsErased && !Read<MText>(note).BackgroundFill);
             Assert.False(AT.SMMasking.UnMask(text));

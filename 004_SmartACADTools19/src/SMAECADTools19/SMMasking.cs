@@ -64,7 +64,8 @@ namespace VellaVo.ACADTools
 
                     else if (objtype.Contains("Dimension"))
                     {
-                        obj.UpgradeOpen( );
+                        if (!obj.IsWriteEnabled)
+                            obj.UpgradeOpen( );
                         Autodesk.AutoCAD.DatabaseServices.Dimension dim = obj as Autodesk.AutoCAD.DatabaseServices.Dimension;
                         dim.Dimtfill = 1;
                         SMTools.Draworder(obj.ObjectId,ObjectId.Null,SMTools.draworderType.MoveToTop);

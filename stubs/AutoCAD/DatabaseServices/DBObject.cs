@@ -39,7 +39,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         public void UpgradeOpen()
         {
-            if (openMode == OpenMode.ForWrite || db == null) return;
+            if (db == null) return;
+            if (openMode == OpenMode.ForWrite) throw new Runtime.Exception(ErrorStatus.WasOpenedForWrite);
             db.TransactionManager.TopTransaction?.Snapshot(this);
             openMode = OpenMode.ForWrite;
         }

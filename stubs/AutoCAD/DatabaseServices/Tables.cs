@@ -79,7 +79,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public ObjectId PostTableStyleToDatabase(Database db, string name)
         {
             var styles = (DBDictionary)db.TableStyleDictionaryId.Target;
-            styles.UpgradeOpen();
+            if (!styles.IsWriteEnabled) styles.UpgradeOpen();
             return styles.SetAt(name, this);
         }
     }
@@ -147,7 +147,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
             var nod = (DBDictionary)db.NamedObjectsDictionaryId.Target;
             if (nod.Contains("ACAD_DATALINK")) return (DBDictionary)nod.GetAt("ACAD_DATALINK").Target;
             if (!create) return null;
-            nod.UpgradeOpen();
+            if (!nod.IsWriteEnabled) nod.UpgradeOpen();
             return (DBDictionary)nod.SetAt("ACAD_DATALINK", new DBDictionary()).Target;
         }
 
@@ -161,7 +161,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public ObjectId AddDataLink(DataLink dataLink)
         {
             DBDictionary links = Links(true);
-            links.UpgradeOpen();
+            if (!links.IsWriteEnabled) links.UpgradeOpen();
             return links.SetAt(dataLink.Name, dataLink);
         }
     }
