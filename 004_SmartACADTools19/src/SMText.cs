@@ -529,7 +529,7 @@ namespace VellaVo.ACADTools
                         len = SMString.RToS(value, 0, dec);
                         if (8 == zin || 9 == zin || 12 == zin)// Suppress trailing zero && Suppress trailing zero (feet and inches)
                         {
-                            len = len.TrimEnd(new Char[] { '0' });	// 後面有0去除
+                            if (len.Contains(".")) len = len.TrimEnd(new Char[] { '0' }).TrimEnd(new Char[] { '.' });	// 後面有0去除
                         }
                     }
                     // 尺寸修正, reference: 尺線樣式屬性表 - ISO 標準(I).xlsx
@@ -690,7 +690,7 @@ namespace VellaVo.ACADTools
                     {
                         Point3d vc = (Point3d)Autodesk.AutoCAD.ApplicationServices.Core.Application.GetSystemVariable("VIEWCTR");
                         len = txtLength(txt, vc, 0.0, AttachmentPoint.BottomLeft, styId, txtHgt, txtWF, 0.0);
-                        txtAng = System.Math.Abs((len / rad) * (txtWF));
+                        txtAng = System.Math.Abs(len / rad);
                     }
                     else if (2 == vTyp)
                     {
@@ -700,7 +700,7 @@ namespace VellaVo.ACADTools
                         double nLen = SMText.txtLength("N", vc, 0.0, AttachmentPoint.BottomLeft, styId, txtHgt, txtWF, 0.0);
                         len = len + nLen / 2;
 
-                        txtAng = System.Math.Abs((len / rad) * (txtWF));
+                        txtAng = System.Math.Abs(len / rad);
                     }
                     else
                     {

@@ -249,6 +249,7 @@ namespace LorreZo.Tests
             var dim = new AlignedDimension(Point3d.Origin, new Point3d(12.5, 0, 0), new Point3d(0, 2, 0), "", ObjectId.Null) { Dimdec = 2, Suffix = "'" };
             Assert.Equal("12.50'", AT.SMText.smGetTxt(Add(dim)));
             Assert.Equal("L=12.50'", AT.SMText.smGetTxt(Add(new AlignedDimension(Point3d.Origin, new Point3d(12.5, 0, 0), Point3d.Origin, "L=<>", ObjectId.Null) { Dimdec = 2, Suffix = "'" })));
+            Assert.Equal("10", AT.SMText.smGetTxt(Add(new AlignedDimension(Point3d.Origin, new Point3d(10, 0, 0), Point3d.Origin, "", ObjectId.Null) { Dimdec = 0, Dimzin = 8 })));
             Assert.Equal(3 * 0.87 / 10, AT.SMText.smTxtArcAng(10, "ABC", style, 1, 1, 0, 0), 12);
         }
 

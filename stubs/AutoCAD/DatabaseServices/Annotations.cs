@@ -43,7 +43,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public string Suffix { get => suffix; set => Set(ref suffix, value); }
         public int Dimtfill { get => dimtfill; set => Set(ref dimtfill, value); }
         public int Dimdec { get => dimdec; set => Set(ref dimdec, value); }
-        public int Dimzin => dimzin;
+        public int Dimzin { get => dimzin; set => Set(ref dimzin, value); }
         public int Dimaunit => dimaunit;
         public int Dimadec => dimadec;
     }
