@@ -154,7 +154,7 @@ namespace VellaVo.ACADTools
 
                                     if (lDrFlg)
                                     {
-                                        foreach (ObjectId lDrObjId in objIds)
+                                        foreach (ObjectId lDrObjId in lDrObjIdS)
                                         {
                                             lDrBObj = acTrans.GetObject(lDrObjId, OpenMode.ForWrite);
                                             lDrBObj.Erase();
