@@ -75,6 +75,9 @@ namespace LorreZo.Tests
                 WhenShown<AT.SetupTextStylesForm>(styles =>
                 {
                     Control<DataGridView>(styles, "dgv_styles").Rows[0].Cells[2].Value = "0.5";
+                    Control<DataGridView>(styles, "dgv_styles").Rows[0].Cells[1].Value = null;   // the name cleared
+                    Control<Button>(styles, "btn_OK").PerformClick();
+                    Assert.Equal("Error: Enter a Text STyle name", Control<Label>(styles, "lbl_error").Text);
                     Control<Button>(styles, "btn_Cancel").PerformClick();
                 });
                 Control<Button>(main, "btn_Styles").PerformClick();

@@ -290,7 +290,7 @@ namespace VellaVo.ACADTools
 
 		private bool CheckName(int rowIdx, int columnIdx, ref string value)		// true if name invalid, else false
 			{
-			string name = value.Trim();									// insure no outer spaces
+			string name = (value ?? "").Trim();							// insure no outer spaces
 			bool err	= SMString.SNValid(name);							// check string suitable as part of SymbolTable name
 
 			if ("" == name)
