@@ -135,6 +135,12 @@ namespace LorreZo.Tests
         {
             new Host();
             Templates("");
+            AT.SMSetup.GetDwgVar(false);
+            AT.SMTools.SetDwg("PointNum", 57.0);
+            AT.SMSetup.GetDwgVar(false);
+            Assert.Equal(("DEFAULT", 57.0), (AT.SMSetup.GetCustomizationTemplate(false), AT.SMSetup.GetNextPointNumber()));
+
+            new Host();
             var changes = new List<AT.DwgVarEventArgs>();
             AT.DwgVarEventHandler listen = (s, e) => changes.Add(e);
             AT.SMDocSetup.SMDocument.DwgVarChanged += listen;

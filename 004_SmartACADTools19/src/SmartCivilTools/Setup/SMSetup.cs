@@ -156,7 +156,8 @@ namespace VellaVo.ACADTools
       SMTools.SetDwg("Template", templateName);
       string fileName = SMDefaults.GetTemplateFile("DRAWING.INI");
       DrawingValues drawingValues = new DrawingValues();
-      drawingValues.TemplateName = templateName;
+      if ("" != templateName)
+        drawingValues.TemplateName = templateName;
       IniFile scalesInfo;
       if (!File.Exists(fileName))
       {
