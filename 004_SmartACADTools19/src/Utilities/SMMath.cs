@@ -331,9 +331,9 @@ namespace VellaVo.ACADTools
           radPnt = SMPoints.Polar(pt_midd, ang2 + DTR(90), carc - deltaAng);
         }
 
-        l = AATR(SMPoints.Angle(radPnt, stPnt), SMPoints.Angle(radPnt, edPnt));
+        l = (0 < radius) ? AATR(SMPoints.Angle(radPnt, stPnt), SMPoints.Angle(radPnt, edPnt)) : AATR(SMPoints.Angle(radPnt, edPnt), SMPoints.Angle(radPnt, stPnt));
 
-        ang3 = (l / 2) + SMPoints.Angle(radPnt, stPnt);
+        ang3 = (l / 2) + ((0 < radius) ? SMPoints.Angle(radPnt, stPnt) : SMPoints.Angle(radPnt, edPnt));
 
         midPnt = SMPoints.Polar(radPnt, ang3, deltaAng);
 
@@ -488,7 +488,7 @@ namespace VellaVo.ACADTools
       double radiusAlt = deltaAng * rDimScale;
       double lengthAlt = length * rDimScale;
       double chordLengthAlt = chordLength * rDimScale;
-      double tangentLengthAlt = (delta < System.Math.PI) ? (radiusAlt * System.Math.Tan(delta / 2)) : (0.0);
+      double tangentLengthAlt = (delta < System.Math.PI && !smEqual(delta, System.Math.PI, 0.00000001)) ? (radiusAlt * System.Math.Tan(delta / 2)) : (0.0);
 
       returnval.delta = delta;
       returnval.radius = deltaAng; // bulge radius
