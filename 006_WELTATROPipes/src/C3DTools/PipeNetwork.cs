@@ -577,7 +577,7 @@ namespace VellaVo.C3DTools
                         Point3d arcEdPnt = arcPnts.edPnt;
                         Point3d radPnt = arcPnts.radPnt;
 
-                        double radius = pipe.Radius;
+                        double radius = Math.Abs(pipe.Radius);
                         double arcEnterAngle = smAngle(radPnt, arcStPnt);
                         double arcExitAngle = smAngle(radPnt, arcEdPnt);
                         Autodesk.AutoCAD.DatabaseServices.Arc pipeArc = new Autodesk.AutoCAD.DatabaseServices.Arc(radPnt, radius, arcEnterAngle, arcExitAngle);

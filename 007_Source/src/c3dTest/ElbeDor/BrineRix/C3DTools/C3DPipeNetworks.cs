@@ -575,7 +575,7 @@ namespace VellaVo.C3DTools
                         Point3d stPnt = arc.stPnt;
                         Point3d edPnt = arc.edPnt;                        
                         rad3Pnt = arc.radPnt;
-                        double radLength = civPipe.Radius;                        
+                        double radLength = Math.Abs(civPipe.Radius);                        
                         double radSbearing;
                         double radEbearing;
                         radSbearing = smAngle(rad3Pnt, stPnt);
