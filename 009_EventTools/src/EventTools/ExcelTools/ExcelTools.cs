@@ -50,6 +50,7 @@ namespace VellaVo.ExcelTools
                 Microsoft.Office.Interop.Excel.Workbook xlWorkbook = null;
 
                 xlApp = (Microsoft.Office.Interop.Excel.Application)System.Runtime.InteropServices.Marshal.GetActiveObject("Excel.Application");
+                bool displayAlerts = xlApp.DisplayAlerts;
                 xlApp.DisplayAlerts = false;
 
                 xlWorkbook = xlApp.ActiveWorkbook;
@@ -59,6 +60,7 @@ namespace VellaVo.ExcelTools
                 }
 
                 if (xlWorkbook != null) { System.Runtime.InteropServices.Marshal.FinalReleaseComObject(xlWorkbook); }
+                xlApp.DisplayAlerts = displayAlerts;
                 System.Runtime.InteropServices.Marshal.FinalReleaseComObject(xlApp);
                 System.GC.Collect();
                 System.GC.WaitForPendingFinalizers();
@@ -89,6 +91,7 @@ namespace VellaVo.ExcelTools
                 Microsoft.Office.Interop.Excel.Worksheet xlWorksheet = null;
 
                 xlApp = (Microsoft.Office.Interop.Excel.Application)System.Runtime.InteropServices.Marshal.GetActiveObject("Excel.Application");
+                bool displayAlerts = xlApp.DisplayAlerts;
                 xlApp.DisplayAlerts = false;
 
                 xlWorksheet = (Microsoft.Office.Interop.Excel.Worksheet)xlApp.ActiveSheet;
@@ -98,6 +101,7 @@ namespace VellaVo.ExcelTools
                 }
 
                 if (xlWorksheet != null) { System.Runtime.InteropServices.Marshal.ReleaseComObject(xlWorksheet); }
+                xlApp.DisplayAlerts = displayAlerts;
                 System.Runtime.InteropServices.Marshal.FinalReleaseComObject(xlApp);
                 System.GC.Collect();
                 System.GC.WaitForPendingFinalizers();
@@ -132,6 +136,7 @@ namespace VellaVo.ExcelTools
                 Microsoft.Office.Interop.Excel.Workbook xlWorkbook = null;
 
                 xlApp = (Microsoft.Office.Interop.Excel.Application)System.Runtime.InteropServices.Marshal.GetActiveObject("Excel.Application");
+                bool displayAlerts = xlApp.DisplayAlerts;
                 xlApp.DisplayAlerts = false;
                 xlWorkbooks = xlApp.Workbooks;
 
@@ -155,6 +160,7 @@ namespace VellaVo.ExcelTools
 
                 if (xlWorkbook != null) { System.Runtime.InteropServices.Marshal.FinalReleaseComObject(xlWorkbook); }
                 System.Runtime.InteropServices.Marshal.FinalReleaseComObject(xlWorkbooks);
+                xlApp.DisplayAlerts = displayAlerts;
                 System.Runtime.InteropServices.Marshal.FinalReleaseComObject(xlApp);
                 System.GC.Collect();
                 System.GC.WaitForPendingFinalizers();
@@ -183,6 +189,7 @@ namespace VellaVo.ExcelTools
                 Microsoft.Office.Interop.Excel.Workbook xlWorkbook = null;
 
                 xlApp = (Microsoft.Office.Interop.Excel.Application)System.Runtime.InteropServices.Marshal.GetActiveObject("Excel.Application");
+                bool displayAlerts = xlApp.DisplayAlerts;
                 xlApp.DisplayAlerts = false;
                 xlWorkbook = xlApp.ActiveWorkbook;
 
@@ -199,25 +206,29 @@ namespace VellaVo.ExcelTools
                     int shtFinCol = usedRangeIniCol + shtEndCol - 1;
 
                     //get selection range
-                    Microsoft.Office.Interop.Excel.Range selectedRange = (Microsoft.Office.Interop.Excel.Range)xlApp.Selection;
-                    int selectedRangeIniRow = selectedRange.Row;
-                    int selectedRangeIniCol = selectedRange.Column;
-                    int selectedRows = selectedRange.EntireRow.Count;
-                    int selectedCols = selectedRange.EntireColumn.Count;
-
-                    //if a whole row or column is selected, change selectedRows or selectedCols accordingly
-                    if (selectedRows == 65536) { selectedRows = shtFinRow; }
-                    if (selectedCols == 256) { selectedCols = shtFinCol; }
-
-                    if (!(selectedRows == 1 || selectedCols == 1))
+                    Microsoft.Office.Interop.Excel.Range selectedRange = xlApp.Selection as Microsoft.Office.Interop.Excel.Range;
+                    if (selectedRange != null)
                     {
-                        string selectedRange1Let = VellaVo.ACADTools.SMString.IntExcel2Let(selectedRangeIniCol);
-                        string selectedRange2Let = VellaVo.ACADTools.SMString.IntExcel2Let(selectedRangeIniCol + selectedCols - 1);
-                        excelActiveSelection = selectedRange1Let + selectedRangeIniRow + ":" + selectedRange2Let + (selectedRangeIniRow + selectedRows - 1);
+                        int selectedRangeIniRow = selectedRange.Row;
+                        int selectedRangeIniCol = selectedRange.Column;
+                        int selectedRows = selectedRange.EntireRow.Count;
+                        int selectedCols = selectedRange.EntireColumn.Count;
+
+                        //if a whole row or column is selected, change selectedRows or selectedCols accordingly
+                        if (selectedRows == xlWorksheet.Rows.Count) { selectedRows = shtFinRow; }
+                        if (selectedCols == xlWorksheet.Columns.Count) { selectedCols = shtFinCol; }
+
+                        if (!(selectedRows == 1 || selectedCols == 1))
+                        {
+                            string selectedRange1Let = VellaVo.ACADTools.SMString.IntExcel2Let(selectedRangeIniCol);
+                            string selectedRange2Let = VellaVo.ACADTools.SMString.IntExcel2Let(selectedRangeIniCol + selectedCols - 1);
+                            excelActiveSelection = selectedRange1Let + selectedRangeIniRow + ":" + selectedRange2Let + (selectedRangeIniRow + selectedRows - 1);
+                        }
                     }
                 }
 
                 if (xlWorkbook != null) { System.Runtime.InteropServices.Marshal.FinalReleaseComObject(xlWorkbook); }
+                xlApp.DisplayAlerts = displayAlerts;
                 System.Runtime.InteropServices.Marshal.FinalReleaseComObject(xlApp);
                 System.GC.Collect();
                 System.GC.WaitForPendingFinalizers();
@@ -244,6 +255,7 @@ namespace VellaVo.ExcelTools
             string fileNameExcel = Path.GetFileName(fileName);
             string pathNameExcel = Path.GetDirectoryName(fileName) + "\\";
             bool prevOpenExcel = true;
+            bool displayAlerts = true;
             object missing = System.Type.Missing;
             ArrayList goodData = new ArrayList();
             Microsoft.Office.Interop.Excel.Application xlApp = null;
@@ -261,6 +273,7 @@ namespace VellaVo.ExcelTools
             try
             {
                 xlApp = (Microsoft.Office.Interop.Excel.Application)System.Runtime.InteropServices.Marshal.GetActiveObject("Excel.Application");
+                displayAlerts = xlApp.DisplayAlerts;
                 xlApp.DisplayAlerts = false;
 
                 xlWorkbooks = xlApp.Workbooks;
@@ -399,6 +412,10 @@ namespace VellaVo.ExcelTools
                         System.GC.Collect();
                         System.GC.WaitForPendingFinalizers();
                     }
+                    else
+                    {
+                        xlApp.DisplayAlerts = displayAlerts;
+                    }
                     xlWorkbook = null;
                     xlWorkbooks = null;
                     xlApp = null;
@@ -418,6 +435,10 @@ namespace VellaVo.ExcelTools
                 if (!prevOpenExcel)
                 {
                     xlApp.Quit();
+                }
+                else if (xlApp != null)
+                {
+                    xlApp.DisplayAlerts = displayAlerts;
                 }
                 if (xlApp != null) { System.Runtime.InteropServices.Marshal.FinalReleaseComObject(xlApp); }
 
@@ -439,6 +460,7 @@ namespace VellaVo.ExcelTools
             string fileNameExcel = Path.GetFileName(fileName);
             string pathNameExcel = Path.GetDirectoryName(fileName) + "\\";
             bool prevOpenExcel = true;
+            bool displayAlerts = true;
             object missing = System.Type.Missing;
             ArrayList sheetNames = new ArrayList();
 
@@ -451,6 +473,7 @@ namespace VellaVo.ExcelTools
             try
             {
                 xlApp = (Microsoft.Office.Interop.Excel.Application)System.Runtime.InteropServices.Marshal.GetActiveObject("Excel.Application");
+                displayAlerts = xlApp.DisplayAlerts;
                 xlApp.DisplayAlerts = false;
 
                 xlWorkbooks = xlApp.Workbooks;
@@ -512,6 +535,10 @@ namespace VellaVo.ExcelTools
                         System.GC.Collect();
                         System.GC.WaitForPendingFinalizers();
                     }
+                    else
+                    {
+                        xlApp.DisplayAlerts = displayAlerts;
+                    }
                     xlWorkbook = null;
                     xlWorkbooks = null;
                     xlApp = null;
@@ -529,6 +556,10 @@ namespace VellaVo.ExcelTools
                 if (!prevOpenExcel)
                 {
                     xlApp.Quit();
+                }
+                else if (xlApp != null)
+                {
+                    xlApp.DisplayAlerts = displayAlerts;
                 }
                 if (xlApp != null) { System.Runtime.InteropServices.Marshal.FinalReleaseComObject(xlApp); }
 
