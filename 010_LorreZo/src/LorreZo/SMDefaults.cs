@@ -115,22 +115,22 @@ namespace LorreZo
 				{
 					if (File.Exists(aBase))
 					{
-						smRootPath = aBase;
+						smSetFile = aBase;
 					}
 					else if (File.Exists(def))
 					{
-						smRootPath = def;
+						smSetFile = def;
 					}
 					else
 					{
-						smRootPath = aBase;
+						smSetFile = aBase;
 					}
 				}
 				catch
 				{
-					smRootPath = aBase;
+					smSetFile = aBase;
 				}
-				return smRootPath;
+				return smSetFile;
 			}
 		}
 		
@@ -138,7 +138,7 @@ namespace LorreZo
 		{
 			get 
 			{
-				string endless = smSetFile;
+				string endless = SMSetFile;
 				string temp;
 				
 				try
@@ -155,7 +155,7 @@ namespace LorreZo
 	 					}
 	 					else
 	 					{
-							smTemplatePath = temp;
+							smTemplatePath = SMRootPath + "TEMPLATE";
 	 					}
 					}
 					else

@@ -179,7 +179,7 @@ namespace LorreZo
                         }
                         else
                         {
-                            smTemplatePath = strRoot;
+                            smTemplatePath = SMDefaults.SMRootPath + @"TEMPLATE";
                         }
                     }
                     else
