@@ -173,21 +173,21 @@ namespace LorreZo
                 {
                     if (File.Exists(sRacsetup))
                     {
-                        smRootPath = sRacsetup;
+                        smSetFile = sRacsetup;
                     }
                     else if (File.Exists(sSMART))
                     {
-                        smRootPath = sSMART;
+                        smSetFile = sSMART;
                     }
                     else
-                        smRootPath = sRacsetup;
+                        smSetFile = sRacsetup;
                 }
                 catch
                 {
-                    smRootPath = sRacsetup;
+                    smSetFile = sRacsetup;
                 }
 
-                return smRootPath;
+                return smSetFile;
             }
         }
 
@@ -195,7 +195,7 @@ namespace LorreZo
         {
             get
             {
-                string sSetFile = smSetFile;
+                string sSetFile = SMSetFile;
 
                 try
                 {
@@ -209,7 +209,7 @@ namespace LorreZo
                         }
                         else
                         {
-                            smTemplatePath = strValue;
+                            smTemplatePath = SMRootPath + @"TEMPLATE";
                         }
                     }
                     else
