@@ -153,23 +153,23 @@ namespace LorreZo
                 {
                     if (File.Exists(setfile))
                     {
-                        smRootPath = setfile;
+                        smSetFile = setfile;
                     }
                     else if (File.Exists(iniFile))
                     {
-                        smRootPath = iniFile;
+                        smSetFile = iniFile;
                     }
                     else
                     {
-                        smRootPath = setfile;
+                        smSetFile = setfile;
                     }
                 }
                 catch
                 {
-                    smRootPath = setfile;
+                    smSetFile = setfile;
                 }
 
-                return smRootPath;
+                return smSetFile;
             }
         }
 
@@ -177,7 +177,7 @@ namespace LorreZo
         {
             get
             {
-                string iniFile = smSetFile;
+                string iniFile = SMSetFile;
                 string val;
                 try
                 {
@@ -192,7 +192,7 @@ namespace LorreZo
                         }
                         else
                         {
-                            smTemplatePath = val;
+                            smTemplatePath = SMRootPath + "TEMPLATE";
                         }
                     }
                     else
