@@ -93,7 +93,7 @@ namespace LorreZo.SMPipe2Pline
                                       _partFrom.ObjectClass.Name, _partFrom,
                                       _partTo.ObjectClass.Name, _partTo));
 
-            if (_partTo.ObjectClass == Autodesk.AutoCAD.Runtime.RXObject.GetClass(typeof(Autodesk.Civil.DatabaseServices.Pipe)))
+            if (_partTo.ObjectClass == Autodesk.AutoCAD.Runtime.RXObject.GetClass(typeof(Autodesk.Civil.DatabaseServices.Pipe)) && !shortestPath.Contains(_partTo))
                 shortestPath.Add(_partTo);
 
             return shortestPath;

@@ -85,7 +85,7 @@ namespace LorreZo.SMPipe2Pline {
             // When the start object is a Pipe, the start of the path refers to the StartStructure reference. 
             // If EndPipe does not represent the end of the network (that is, if it is hit shorthand), 
             // then it is not returned in the list, but PathCost includes its length. 
-            if (_partTo.ObjectClass == RXObject.GetClass(typeof(Pipe)))
+            if (_partTo.ObjectClass == RXObject.GetClass(typeof(Pipe)) && !path.Contains(_partTo))
                 path.Add(_partTo);
 
             return path;
