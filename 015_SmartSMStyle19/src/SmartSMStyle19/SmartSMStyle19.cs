@@ -332,7 +332,7 @@ namespace VellaVo.ACADTools
             {
               textStyleId = tst[PaperTextStyleName];
               TextStyleTableRecord textStyleTableRec = (TextStyleTableRecord)tr.GetObject(textStyleId, OpenMode.ForWrite);
-              tst.UpgradeOpen();
+              if (!tst.IsWriteEnabled) tst.UpgradeOpen();
               textStyleTableRec.FileName = StyleFont;
               textStyleTableRec.TextSize = PaperStyleHeight;
               if (StyleAnotative)
@@ -345,7 +345,7 @@ namespace VellaVo.ACADTools
             }
             else
             {
-              tst.UpgradeOpen();
+              if (!tst.IsWriteEnabled) tst.UpgradeOpen();
               TextStyleTableRecord textStyleTableRec = new TextStyleTableRecord();
               // Name the new text style
               textStyleTableRec.Name = PaperTextStyleName;
