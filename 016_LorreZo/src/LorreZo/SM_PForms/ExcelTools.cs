@@ -47,12 +47,14 @@ namespace LorreZo
                 Excel.Application _myExApp = null;
                 Excel.Workbook _myExWbook = null;
                 _myExApp = (Excel.Application)System.Runtime.InteropServices.Marshal.GetActiveObject("Excel.Application");
+                bool _alerts = _myExApp.DisplayAlerts;
                 _myExApp.DisplayAlerts = false;
                 _myExWbook = _myExApp.ActiveWorkbook;
                 if (_myExWbook != null)
                 {
                     strExcelActiveFile = _myExWbook.FullName;
                 }
+                _myExApp.DisplayAlerts = _alerts;
                 if (_myExWbook != null) Marshal.FinalReleaseComObject(_myExWbook);
                 Marshal.FinalReleaseComObject(_myExApp);
                 GC.Collect();
@@ -71,6 +73,7 @@ namespace LorreZo
                 Excel.Application _myExApp = null;
                 Excel.Worksheet _myExWsheet = null;
                 _myExApp = (Excel.Application)System.Runtime.InteropServices.Marshal.GetActiveObject("Excel.Application");
+                bool _alerts = _myExApp.DisplayAlerts;
                 _myExApp.DisplayAlerts = false;
                 _myExWsheet = (Excel.Worksheet)_myExApp.ActiveSheet;
                 if (_myExWsheet != null)
@@ -78,6 +81,7 @@ namespace LorreZo
                     strExcelActiveSheet = _myExWsheet.Name;
                 }
                 if (_myExWsheet != null) Marshal.ReleaseComObject(_myExWsheet);
+                _myExApp.DisplayAlerts = _alerts;
                 Marshal.FinalReleaseComObject(_myExApp);
                 GC.Collect();
                 GC.WaitForPendingFinalizers();
@@ -101,6 +105,7 @@ namespace LorreZo
                 Excel.Workbooks _myExWbooks = null;
                 Excel.Workbook _myExWbook = null;
                 _myExApp = (Excel.Application)System.Runtime.InteropServices.Marshal.GetActiveObject("Excel.Application");
+                bool _alerts = _myExApp.DisplayAlerts;
                 _myExApp.DisplayAlerts = false;
                 _myExWbooks = _myExApp.Workbooks;
                 _myExWbook = ReturnWorkBook(_myExWbooks, path, fnmBase);
@@ -121,6 +126,7 @@ namespace LorreZo
                 }
                 if (_myExWbook != null) Marshal.FinalReleaseComObject(_myExWbook);
                 Marshal.FinalReleaseComObject(_myExWbooks);
+                _myExApp.DisplayAlerts = _alerts;
                 Marshal.FinalReleaseComObject(_myExApp);
                 GC.Collect();
                 GC.WaitForPendingFinalizers();
@@ -138,6 +144,7 @@ namespace LorreZo
                 Excel.Application _myExApp = null;
                 Excel.Workbook _myExWbook = null;
                 _myExApp = (Excel.Application)System.Runtime.InteropServices.Marshal.GetActiveObject("Excel.Application");
+                bool _alerts = _myExApp.DisplayAlerts;
                 _myExApp.DisplayAlerts = false;
                 _myExWbook = _myExApp.ActiveWorkbook;
                 if (_myExWbook != null)
@@ -150,27 +157,31 @@ namespace LorreZo
                     int colcount = range.EntireColumn.Count;
                     int rowall = row1 + rowcount - 1;
                     int colall = col1 + colcount - 1;
-                    Excel.Range range1 = (Excel.Range)_myExApp.Selection;
-                    int row1sel = range1.Row;
-                    int col1sel = range1.Column;
-                    int rowcountsel = range1.EntireRow.Count;
-                    int colcountsel = range1.EntireColumn.Count;
-                    if (rowcountsel == 65536)
+                    Excel.Range range1 = _myExApp.Selection as Excel.Range;
+                    if (range1 != null)
                     {
-                        rowcountsel = rowall;
-                    }
-                    if (colcountsel == 256)
-                    {
-                        colcountsel = colall;
-                    }
-                    if (rowcountsel != 1 && colcountsel != 1)
-                    {
-                        string colA = SMString.SMIntExcel2Let(col1sel);
-                        string colB = SMString.SMIntExcel2Let(col1sel + colcountsel - 1);
-                        strExcelActiveSelection = colA + row1sel + ":" + colB + (row1sel + rowcountsel - 1);
+                        int row1sel = range1.Row;
+                        int col1sel = range1.Column;
+                        int rowcountsel = range1.EntireRow.Count;
+                        int colcountsel = range1.EntireColumn.Count;
+                        if (rowcountsel == _myExWsheet.Rows.Count)
+                        {
+                            rowcountsel = rowall;
+                        }
+                        if (colcountsel == _myExWsheet.Columns.Count)
+                        {
+                            colcountsel = colall;
+                        }
+                        if (rowcountsel != 1 && colcountsel != 1)
+                        {
+                            string colA = SMString.SMIntExcel2Let(col1sel);
+                            string colB = SMString.SMIntExcel2Let(col1sel + colcountsel - 1);
+                            strExcelActiveSelection = colA + row1sel + ":" + colB + (row1sel + rowcountsel - 1);
+                        }
                     }
                 }
                 if (_myExWbook != null) Marshal.FinalReleaseComObject(_myExWbook);
+                _myExApp.DisplayAlerts = _alerts;
                 Marshal.FinalReleaseComObject(_myExApp);
                 GC.Collect();
                 GC.WaitForPendingFinalizers();
@@ -187,6 +198,7 @@ namespace LorreZo
             string fnmBase = System.IO.Path.GetFileName(fileName);
             string path = System.IO.Path.GetDirectoryName(fileName) + @"\";
             bool runApp_ = true;
+            bool _alerts = true;
             object Nothing = Type.Missing;
             ArrayList _names = new ArrayList();
             Excel.Application _myExApp = null;
@@ -200,6 +212,7 @@ namespace LorreZo
             try
             {
                 _myExApp = (Excel.Application)System.Runtime.InteropServices.Marshal.GetActiveObject("Excel.Application");
+                _alerts = _myExApp.DisplayAlerts;
                 _myExApp.DisplayAlerts = false;
                 _myExWbooks = _myExApp.Workbooks;
                 _myExWbook = ReturnWorkBook(_myExWbooks, path, fnmBase);
@@ -313,6 +326,10 @@ namespace LorreZo
                         GC.Collect();
                         GC.WaitForPendingFinalizers();
                     }
+                    else
+                    {
+                        _myExApp.DisplayAlerts = _alerts;
+                    }
                     _myExWbook = null;
                     _myExWbooks = null;
                     _myExApp = null;
@@ -333,6 +350,10 @@ namespace LorreZo
                 {
                     _myExApp.Quit();
                 }
+                else if (_myExApp != null)
+                {
+                    _myExApp.DisplayAlerts = _alerts;
+                }
                 if (_myExApp != null) Marshal.FinalReleaseComObject(_myExApp);
                 _myExWbook = null;
                 _myExWbooks = null;
@@ -348,6 +369,7 @@ namespace LorreZo
             string fnmBase = System.IO.Path.GetFileName(fileName);
             string path = System.IO.Path.GetDirectoryName(fileName) + @"\";
             bool runApp_ = true;
+            bool _alerts = true;
             object Nothing = Type.Missing;
             ArrayList _names = new ArrayList();
             Excel.Application _myExApp = null;
@@ -357,6 +379,7 @@ namespace LorreZo
             try
             {
                 _myExApp = (Excel.Application)System.Runtime.InteropServices.Marshal.GetActiveObject("Excel.Application");
+                _alerts = _myExApp.DisplayAlerts;
                 _myExApp.DisplayAlerts = false;
                 _myExWbooks = _myExApp.Workbooks;
                 _myExWbook = ReturnWorkBook(_myExWbooks, path, fnmBase);
@@ -411,6 +434,10 @@ namespace LorreZo
                         GC.Collect();
                         GC.WaitForPendingFinalizers();
                     }
+                    else
+                    {
+                        _myExApp.DisplayAlerts = _alerts;
+                    }
                     _myExWbook = null;
                     _myExWbooks = null;
                     _myExApp = null;
@@ -425,6 +452,10 @@ namespace LorreZo
                 if (runApp_ == false)
                 {
                     _myExApp.Quit();
+                }
+                else if (_myExApp != null)
+                {
+                    _myExApp.DisplayAlerts = _alerts;
                 }
                 if (_myExApp != null) Marshal.FinalReleaseComObject(_myExApp);
                 _myExWbook = null;
