@@ -158,7 +158,7 @@ namespace LorreZo
             }
             else if (typeValue == 1070)//A 16-bit signed integer.
             {
-                rb.Add(new TypedValue(typeValue, (int)value));
+                rb.Add(new TypedValue(typeValue, Convert.ToInt16(value)));
             }
             else if (typeValue == 1071)//A 32-bit signed (long) integer.
             {
