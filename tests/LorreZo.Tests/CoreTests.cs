@@ -158,6 +158,7 @@ namespace LorreZo.Tests
             {
                 var ms = (BlockTableRecord)tr.GetObject(north.CurrentSpaceId, OpenMode.ForWrite);
                 ms.AppendEntity(new Circle(Point3d.Origin, Vector3d.ZAxis, 1));
+                ms.AppendEntity(new AttributeDefinition { Tag = "ARROW", TextString = "N", Constant = true });
                 ms.AppendEntity(new AttributeDefinition { Tag = "SHEET", TextString = "?", Position = new Point3d(0, 1, 0) });
                 tr.Commit();
             }
@@ -179,6 +180,8 @@ namespace LorreZo.Tests
             var sheet = Read<AttributeReference>(br.AttributeCollection.Cast<ObjectId>().Single());
             Assert.Equal(("SHEET", "A-1"), (sheet.Tag, sheet.TextString));
             Assert.True(new Point3d(100, 202, 0).IsEqualTo(sheet.Position));
+            var unnamed = Read<BlockReference>(SMObjects.SMInsert("NORTH", Point3d.Origin, 1, 0, new List<string>()));
+            Assert.Equal("?", Read<AttributeReference>(unnamed.AttributeCollection.Cast<ObjectId>().Single()).TextString);
             Assert.True(SMObjects.SMValidBlock("NORTH"));
             Assert.Equal("NORTH", SMDefaults.SMBlock(@"C:\blocks\NORTH.dwg"));
 

@@ -14,7 +14,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         internal string tag = "";
         internal bool constant;
         public string Tag { get => tag; set => Set(ref tag, value); }
-        public bool Constant => constant;
+        public bool Constant { get => constant; set => Set(ref constant, value); }
     }
 
     public partial class AttributeReference : DBText

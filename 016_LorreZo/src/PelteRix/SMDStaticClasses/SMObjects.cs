@@ -371,11 +371,13 @@ namespace LorreZo
 
                         foreach (AttributeDefinition att in blockAttLst)
                         {
+                            if (att.Constant)
+                                continue;
                             AttributeReference ar = new AttributeReference();
                             ar.SetAttributeFromBlock(att, blockRef.BlockTransform);
                             ar.Position = att.Position.TransformBy(blockRef.BlockTransform);
                             ar.Tag = att.Tag;
-                            ar.TextString = AttLst[i];
+                            ar.TextString = i < AttLst.Count ? AttLst[i] : att.TextString;
                             ar.AdjustAlignment(db);
                             blockRef.AttributeCollection.AppendAttribute(ar);
                             ts.AddNewlyCreatedDBObject(ar, true);
