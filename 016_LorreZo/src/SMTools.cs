@@ -689,6 +689,8 @@ namespace LorreZo {
         }
         if ((last_common_folder != -1) && ((last_common_folder + 1) == paths2.Length)) {
           sb.Append(".");
+        } else if (sb.Length == 0) {
+          sb.Append(".\\");
         }
         for (int i = last_common_folder + 1; i < paths2.Length - 1; i++) {
           sb.Append(paths2[i] + "\\");

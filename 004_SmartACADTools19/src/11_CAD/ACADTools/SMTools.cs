@@ -839,6 +839,10 @@ namespace VellaVo.ACADTools
                 {
                     path.Append(".");
                 }
+                else if (path.Length == 0)
+                {
+                    path.Append(".\\");
+                }
 
                 for (int i = n + 1; i < strArray2.Length - 1; i++)
                 {
