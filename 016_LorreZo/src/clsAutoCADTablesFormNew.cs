@@ -1351,7 +1351,16 @@ namespace LorreZo
             else if (tableType == "Named")
             {
                 sel_namedRange = cb_NamedRange.Text;
-                sheetname = dNamedRanges[sel_namedRange];
+                if (dNamedRanges.ContainsKey(sel_namedRange))
+                {
+                    sheetname = dNamedRanges[sel_namedRange];
+                }
+                else
+                {
+                    lb_error.Text = "Error: Named Range " + sel_namedRange + " not found. ";
+                    cb_NamedRange.Focus();
+                    bOk = false;
+                }
                 i = shtNames.IndexOf(sheetname);
                 if (i != -1)
                 {

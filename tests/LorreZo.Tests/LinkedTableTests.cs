@@ -177,6 +177,18 @@ namespace LorreZo.Tests
             Assert.False(ok);
             Assert.Equal(40.0, SMTools.SMGetDwg("HorizScale", 1.0));
             Assert.True(SMTools.SMGetDwg("LinkedTableFormatType", false));
+
+            ok = Dialog(h.Database, f =>
+            {
+                Field<RadioButton>(f, "rb_NamedRange").Checked = true;
+                Field<ComboBox>(f, "cb_NamedRange").Text = "Nowhere";   // typed, not one of the workbook's names
+                Field<Button>(f, "btn_OK").Enabled = true;
+                Field<Button>(f, "btn_OK").PerformClick();
+                Assert.Equal("Error: Named Range Nowhere not found. ", Field<Label>(f, "lb_error").Text);
+                Field<Button>(f, "btn_cancel").PerformClick();
+            });
+            Assert.False(ok);
+            Assert.Equal("Range", SMTools.SMGetDwg("LinkedTableType", ""));
         }
 
         /// <summary>Opens the dialog as SMLT does, lets the user act once it is shown, and returns whether OK closed it.</summary>

@@ -582,7 +582,16 @@ namespace VellaVo.ExcelTools
             else if (tableType == "Named")
             {
                 strNamedRange = cb_NamedRange.Text;
-                sheetname = dNamedRanges[strNamedRange];
+                if (dNamedRanges.ContainsKey(strNamedRange))
+                {
+                    sheetname = dNamedRanges[strNamedRange];
+                }
+                else
+                {
+                    lb_error.Text = "Error: Named Range " + strNamedRange + " not found. ";
+                    cb_NamedRange.Focus();
+                    bSuccess = false;
+                }
                 index = shtNames.IndexOf(sheetname);
                 if (index != -1)
                 {
