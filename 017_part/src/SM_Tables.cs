@@ -1124,7 +1124,7 @@ namespace LorreZo
                             {
                                 filterString = filename + "!" + sheetname + "!" + rangename;
                             }
-                            else if ((selectradio == "Named") && (("" == nrangename)))
+                            else if ((selectradio == "Named") && (("" == sheetname)))
                             {
                                 filterString = filename;
                             }

@@ -361,7 +361,7 @@ namespace LorreZo
               connString = filename + "!" + cLTSN;
             else if (cLT == "Range" && "" != cLTSN && "" != cLTR)
               connString = string.Concat(filename, "!", cLTSN, "!", cLTR);
-            else if (cLT == "Named" && "" == cLTNR)
+            else if (cLT == "Named" && "" == cLTSN)
               connString = filename;
             else if (cLT == "Named" && "" != cLTSN && "" == cLTNR)
               connString = filename + "!" + cLTSN;
