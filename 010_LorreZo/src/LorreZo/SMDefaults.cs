@@ -38,10 +38,10 @@ namespace LorreZo
 
 		public static string SMTemplateFile(string fileName)
 		{
-			string teep = SMTools.SMGetDwg("Template", "Default");
+			string template = SMTools.SMGetDwg("Template", "Default");
 			string temp = SMTemplatePath;
 			
-			if (File.Exists(temp + "\\" + teep + "\\" + fileName)) return temp + "\\" + teep + "\\" + fileName;
+			if (File.Exists(temp + "\\" + template + "\\" + fileName)) return temp + "\\" + template + "\\" + fileName;
 			else return temp + "\\Default\\" + fileName;
 		}
 
@@ -74,7 +74,7 @@ namespace LorreZo
 					catch{ dwg = "";}
 					
 					string templateFdlr = SMTemplatePath;
-					string teep;
+					string template;
 					if (templateFdlr == "")
 					{
 						 if (File.Exists(SMRootPath + "SYM\\" + blockName + ".dwg")) fileName = SMRootPath + "SYM\\" + blockName;
@@ -84,11 +84,11 @@ namespace LorreZo
 					}
 					else
 					{
-						teep = SMTools.SMGetDwg("Template", "");
-						string temp = templateFdlr + "\\" + teep + "\\" + blockName + ".dwg";
+						template = SMTools.SMGetDwg("Template", "");
+						string temp = templateFdlr + "\\" + template + "\\" + blockName + ".dwg";
 	
-						if (teep == "") fileName = SMRootPath + "SYM\\" + blockName;
-						else if(File.Exists(temp))  fileName = templateFdlr + "\\" + teep + "\\" + blockName;
+						if (template == "") fileName = SMRootPath + "SYM\\" + blockName;
+						else if(File.Exists(temp))  fileName = templateFdlr + "\\" + template + "\\" + blockName;
 						else if (File.Exists(SMRootPath + "SYM\\" + blockName + ".dwg")) fileName = SMRootPath + "SYM\\" + blockName;
 						else if (File.Exists(dirname + blockName + ".dwg")) fileName = dirname + blockName;
 						else if (File.Exists(dwg)) fileName = Path.GetDirectoryName(dwg) + "\\" + Path.GetFileNameWithoutExtension(dwg);
@@ -138,15 +138,15 @@ namespace LorreZo
 		{
 			get 
 			{
-				string endless = SMSetFile;
+				string setFile = SMSetFile;
 				string temp;
 				
 				try
 				{
-					if (File.Exists(endless)) 
+					if (File.Exists(setFile)) 
 					{
 		
-						INIFile rtsFile = new INIFile(endless);
+						INIFile rtsFile = new INIFile(setFile);
 						temp = rtsFile.IniReadValue("Program", "TemplateFdlr");
 
 	 					if ("" != temp) 
