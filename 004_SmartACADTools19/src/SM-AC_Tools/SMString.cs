@@ -968,8 +968,8 @@ namespace VellaVo.ACADTools
 			int i = 0;
 			int next;
 
-			bool loopAge = true;
-			while (loopAge)
+			bool loopAgain = true;
+			while (loopAgain)
 			{
 				next = iCh[i];
 				if (next < 90)
@@ -977,7 +977,7 @@ namespace VellaVo.ACADTools
 					next++;
 					iCh.RemoveAt(i);
 					iCh.Insert(i,next);
-					loopAge = false;
+					loopAgain = false;
 				}
 				else if (next == 90 && (i + 1) < j)
 				{
@@ -992,10 +992,10 @@ namespace VellaVo.ACADTools
 					iCh.RemoveAt(i);
 					iCh.Insert(i,next);
 					iCh.Add(65);		//append new column
-					loopAge = false;
+					loopAgain = false;
 
 				}
-			} // end while loopAge
+			} // end while loopAgain
 
 			txt = "";
 			foreach (int chAge in iCh)
