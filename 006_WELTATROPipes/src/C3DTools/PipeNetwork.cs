@@ -221,8 +221,8 @@ namespace VellaVo.C3DTools
                     double outsideHeight = pipe.OuterHeight;
                     double outsideDiameter = pipe.OuterDiameterOrWidth;
 
-                    double OwnerRuleBasedOffsetType = -99999;
-                    double StructureRuleOffset = -99999;
+                    double StartStation = -99999;
+                    double StartOffset = -99999;
 
                     double EndOffset = -99999;
                     double EndStation = -99999;
@@ -236,8 +236,8 @@ namespace VellaVo.C3DTools
 
                     try
                     {
-                        OwnerRuleBasedOffsetType = pipe.StartStation;
-                        StructureRuleOffset = pipe.StartOffset;
+                        StartStation = pipe.StartStation;
+                        StartOffset = pipe.StartOffset;
                     }
                     catch { }
                     double Slope = pipe.Slope;
@@ -320,8 +320,8 @@ namespace VellaVo.C3DTools
                     returnedBuffer.Add(new TypedValue((Int16)LispDataType.Text, pMaterial));
 
                     returnedBuffer.Add(new TypedValue((Int16)LispDataType.Double, insideDiameter));
-                    returnedBuffer.Add(new TypedValue((Int16)LispDataType.Double, OwnerRuleBasedOffsetType));
-                    returnedBuffer.Add(new TypedValue((Int16)LispDataType.Double, StructureRuleOffset));
+                    returnedBuffer.Add(new TypedValue((Int16)LispDataType.Double, StartStation));
+                    returnedBuffer.Add(new TypedValue((Int16)LispDataType.Double, StartOffset));
 
                     returnedBuffer.Add(new TypedValue((Int16)LispDataType.Double, EndStation));
                     returnedBuffer.Add(new TypedValue((Int16)LispDataType.Double, EndOffset));

@@ -190,14 +190,14 @@ namespace VellaVo.C3DTools
                 double IW = civPipe.InnerDiameterOrWidth;
                 double OD = civPipe.OuterHeight;
                 double OW = civPipe.OuterDiameterOrWidth;
-                double flowRate = -99999.0;
-                double highFlow = -99999.0;
+                double startStation = -99999.0;
+                double startOffset = -99999.0;
 
-                double endElev = -99999.0;
+                double endOffset = -99999.0;
                 double endStation = -99999.0;                                
                 try
                 {
-                    endElev = civPipe.EndOffset;
+                    endOffset = civPipe.EndOffset;
                     endStation = civPipe.EndStation;                    
                 }
                 catch
@@ -206,8 +206,8 @@ namespace VellaVo.C3DTools
 
                 try
                 {
-                    flowRate = civPipe.StartStation;
-                    highFlow = civPipe.StartOffset;
+                    startStation = civPipe.StartStation;
+                    startOffset = civPipe.StartOffset;
                 }
                 catch
                 { 
@@ -310,11 +310,11 @@ namespace VellaVo.C3DTools
                 Olist.Add(new TypedValue((int)LispDataType.Text, partSizeName));
                 Olist.Add(new TypedValue((int)LispDataType.Text, material));
                 Olist.Add(new TypedValue((int)LispDataType.Double, IW));
-                Olist.Add(new TypedValue((int)LispDataType.Double, flowRate));
-                Olist.Add(new TypedValue((int)LispDataType.Double, highFlow));
+                Olist.Add(new TypedValue((int)LispDataType.Double, startStation));
+                Olist.Add(new TypedValue((int)LispDataType.Double, startOffset));
 
                 Olist.Add(new TypedValue((int)LispDataType.Double, endStation));
-                Olist.Add(new TypedValue((int)LispDataType.Double, endElev));
+                Olist.Add(new TypedValue((int)LispDataType.Double, endOffset));
                 Olist.Add(new TypedValue((int)LispDataType.Double, pipeWall));
                 Olist.Add(new TypedValue((int)LispDataType.Double, snet2D));
                 Olist.Add(new TypedValue((int)LispDataType.Double, snet3D));
