@@ -122,8 +122,9 @@ namespace Microsoft.Office.Interop.Excel
             new Range(sheet, (Cell2 is string c2 ? sheet.Range((string)Cell1, c2) : sheet.Range((string)Cell1)).RangeAddress);
         internal Range Selection => new Range(sheet, (sheet.SelectedRanges.LastOrDefault() ?? sheet.Range("A1")).RangeAddress);
         /// <summary>All the sheet's rows and columns, as many as an .xlsx sheet holds.</summary>
-        public Range Rows => new Range(sheet, sheet.Range(1, 1, XLHelper.MaxRowNumber, XLHelper.MaxColumnNumber).RangeAddress).Rows;
-        public Range Columns => new Range(sheet, sheet.Range(1, 1, XLHelper.MaxRowNumber, XLHelper.MaxColumnNumber).RangeAddress).Columns;
+        public Range Rows => Whole.Rows;
+        public Range Columns => Whole.Columns;
+        private Range Whole => new Range(sheet, sheet.Range(1, 1, XLHelper.MaxRowNumber, XLHelper.MaxColumnNumber).RangeAddress);
     }
 
     public class Range
