@@ -58,7 +58,7 @@ namespace Autodesk.AutoCAD.Runtime
     public enum ErrorStatus
     {
         NotApplicable = 3, InvalidInput = 5, KeyNotFound = 42, NullObjectId = 46, WasErased = 52,
-        NotOpenForWrite = 57, WasOpenedForWrite = 80, DuplicateRecordName = 69, FileNotFound = 79, NotInDatabase = 291
+        NotOpenForWrite = 57, DuplicateRecordName = 69, FileNotFound = 79, WasOpenedForWrite = 80, NotInDatabase = 291
     }
 
     public class Exception : System.Exception
