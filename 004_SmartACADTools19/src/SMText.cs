@@ -1,4 +1,5 @@
 using System;
+using System.Text.RegularExpressions;
 using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.EditorInput;
@@ -740,17 +741,10 @@ namespace VellaVo.ACADTools
         public static string smTxtRpl(string txt, string find, string replace)
         {
             int wild = 0;
-            txt = txt.ToLower();
-            if (txt.Contains(find))
+            if (txt.ToLower().Contains(find.ToLower()))
             {
-                if ("\\u+" == find) { wild = 0; wild = txt.IndexOf("\\", wild); while (wild < 0) { wild = txt.IndexOf("\\", wild); } }
-                txt = txt.Replace(find, replace);
-            }
-            txt = txt.ToUpper();
-            if (txt.Contains(find))
-            {
-                if ("\\U+" == find) { wild = txt.IndexOf("\\", wild); while (wild < 0) { wild = txt.IndexOf("\\", wild); } }
-                txt = txt.Replace(find, replace);
+                if ("\\u+" == find.ToLower()) { wild = 0; wild = txt.IndexOf("\\", wild); while (wild < 0) { wild = txt.IndexOf("\\", wild); } }
+                txt = Regex.Replace(txt, Regex.Escape(find), replace.Replace("$", "$$"), RegexOptions.IgnoreCase);
             }
             return txt;
         }

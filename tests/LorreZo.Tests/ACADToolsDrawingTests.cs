@@ -251,6 +251,7 @@ namespace LorreZo.Tests
             Assert.Equal("L=12.50'", AT.SMText.smGetTxt(Add(new AlignedDimension(Point3d.Origin, new Point3d(12.5, 0, 0), Point3d.Origin, "L=<>", ObjectId.Null) { Dimdec = 2, Suffix = "'" })));
             Assert.Equal("10", AT.SMText.smGetTxt(Add(new AlignedDimension(Point3d.Origin, new Point3d(10, 0, 0), Point3d.Origin, "", ObjectId.Null) { Dimdec = 0, Dimzin = 8 })));
             Assert.Equal(3 * 0.87 / 10, AT.SMText.smTxtArcAng(10, "ABC", style, 1, 1, 0, 0), 12);
+            Assert.Equal("Parcel 7 of Parcel 8", AT.SMText.smTxtRpl("Lot 7 of LOT 8", "Lot", "Parcel"));
         }
 
         [Fact]
